@@ -1,0 +1,39 @@
+using Data;
+using EditorExtensions.Attributes;
+using Harvesters;
+using Pooling;
+using UI.InGame.LevelUp;
+using UniRx;
+using UnityEngine;
+using Visibility;
+
+namespace UI.InGame.Levelup
+{
+    public class LevelUpPanel : MonoBehaviour
+    {
+
+        [SerializeField] private float _forwardDistanceOffset = 1;
+        [SerializeField] private GameObject _levelUpItem;
+        private void Awake()
+        {
+            Hub.PlayerLevelUp.Subscribe(SpawnItem).AddTo(this);
+        }
+
+        /// <summary>
+        /// Level-up effects are only spawned for players currently visible.
+        /// </summary>
+        private void SpawnItem(HarvesterMachine x)
+        {
+            if (!x.IsVisible())
+            {
+                return;
+            }
+            // The effect is placed _forwardDistanceOffset units ahead of the player along its
+            // facing.
+            Vector3 pos = x.Position + (x.Forward * _forwardDistanceOffset);
+            LevelUpItem item  = _levelUpItem.Pool<LevelUpItem>();
+            item.Detach();
+            item.Init(pos);
+        }
+    }
+}
