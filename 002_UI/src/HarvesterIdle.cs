@@ -1,7 +1,7 @@
 using BehaviorDesigner.Runtime;
 using BehaviorDesigner.Runtime.Tasks;
 using Harvesters;
-using HarvestIO;
+using AILogic = HarvestIO.AILogic;
 using UnityEngine;
 
 /// <summary>

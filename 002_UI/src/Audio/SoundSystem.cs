@@ -3,6 +3,7 @@ using EditorExtensions.Attributes;
 using RuntimeSettings.SettingsTypes;
 using UniRx;
 using UnityEngine;
+using Visibility;
 using Random = UnityEngine.Random;
 
 namespace Audio

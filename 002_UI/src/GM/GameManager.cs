@@ -383,7 +383,7 @@ namespace GM
             if (_gatheredResources.ContainsKey(playerMachine))
                 toStore = _gatheredResources[playerMachine];
             
-            IngameManager.Instance.SetLevelResult(Player.HarvestedAmount, toStore);
+            IngameManager.Instance.SetLevelResult((float)Player.HarvestedAmount, toStore);
 
             Hub.CollectedPlantsFinalized.Fire(toStore);
             Hub.GameOver.Fire(new GameOverData { Reason = _gameOverReason});

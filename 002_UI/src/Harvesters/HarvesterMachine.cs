@@ -1,7 +1,7 @@
 using System;
 using System.Collections.Generic;
 using Audio;
-using BoundsManager;
+using static BoundsManager;
 using Core;
 using Data;
 using Data.Contracts;
@@ -443,7 +443,7 @@ namespace Harvesters
                 _skinObject.Decommission();
             }
 
-            _skinObject = skinData.Prefab.Pool();
+            _skinObject = skinData.Prefab.Pool<SkinObject>();
             _skinObject.AttachTo(_transform);
             _skinObject.StartEngine();
             SetColor(skinData);
@@ -910,7 +910,7 @@ namespace Harvesters
             float fullLength = HarvesterLength + TruckLength;
             Position += dir * fullLength;
 
-            m_Steerer.SetCourse(CurrentDirection + (rayTest ? 0 : 180), immediately: true);
+            m_Steerer.SetCourse(CurrentDirection + (rayTest ? 0 : 180), bForce: true);
 
             _useReviveForwardForChain = true;
             _lastReviveDirection = dir;
@@ -969,7 +969,7 @@ namespace Harvesters
                 var rot = _spawnPoint.rotation;
                 SetPosition(pos);
                 _transform.rotation = rot;
-                m_Steerer.SetCourse(rot.eulerAngles.y, immediately: true);
+                m_Steerer.SetCourse(rot.eulerAngles.y, bForce: true);
             }
             else
             {

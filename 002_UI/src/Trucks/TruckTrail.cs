@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using Core;
+using Data;
 using DG.Tweening;
 using Harvesters;
 using Pooling;

@@ -79,7 +79,7 @@ namespace UnityEngine
         {
             float r = degrees % 360f;
             if (r < 0f) r += 360f;
-            return r >= 360f ? 0f : r;
+            return r >= 360f ? 0f : r + 0f; // + 0f turns -0 into 0
         }
 
         public static Quaternion Inverse(Quaternion q)

@@ -60,8 +60,8 @@ namespace UI.Leaderboard
 
 		private readonly List<LeaderboardDisplayData> _generatedData = new List<LeaderboardDisplayData>();
 
-		private LeaderboardData _previousData = null;
-		private LeaderboardData _currentData = null;
+		private LeaderboardData _previousData = default;
+		private LeaderboardData _currentData = default;
 
 		private int _playerDataIndex;
 		private int _newPosIndex;

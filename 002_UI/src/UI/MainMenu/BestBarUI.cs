@@ -57,7 +57,7 @@ namespace UI.MainMenu
 			_percentage = bestPercent;
 			// bestPercent runs from 0 to 100; e.g. 45 gives a fill of 0.45.
 			valueImage.fillAmount = bestPercent / 100f;
-			valueText.text = Localization.Locale.GetLocal(_bestKey) + " " + Utility.StringCache.GetPercentageString(bestPercent);
+			valueText.text = Localization.Locale.GetLocal(_bestKey) + " " + global::Utility.StringCache.GetPercentageString(bestPercent);
 		}
 
 		/// <summary>
@@ -91,7 +91,7 @@ namespace UI.MainMenu
 		public void Colorize(Color color)
 		{
 			for (int i = 0; i < outlineTextForColorize.Count; ++i)
-				Utility.MaterialColorCache.SetUnderlayColor(outlineTextForColorize[i], color);
+				global::Utility.MaterialColorCache.SetUnderlayColor(outlineTextForColorize[i], color);
 			for (int i = 0; i < imagesForColorize.Count; ++i)
 				imagesForColorize[i].color = color;
 		}

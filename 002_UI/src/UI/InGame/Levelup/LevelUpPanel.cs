@@ -2,12 +2,11 @@ using Data;
 using EditorExtensions.Attributes;
 using Harvesters;
 using Pooling;
-using UI.InGame.LevelUp;
 using UniRx;
 using UnityEngine;
 using Visibility;
 
-namespace UI.InGame.Levelup
+namespace UI.InGame.LevelUp
 {
     public class LevelUpPanel : MonoBehaviour
     {

@@ -1,0 +1,7 @@
+namespace Data.Contracts
+{
+    public interface IUnlockable
+    {
+        bool IsUnlocked { get; }
+    }
+}

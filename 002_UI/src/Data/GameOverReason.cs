@@ -1,0 +1,8 @@
+namespace Data
+{
+        public enum GameOverReason
+        {
+                Collision,
+                Timeout
+        }
+}

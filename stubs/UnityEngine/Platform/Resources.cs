@@ -1,0 +1,15 @@
+// Stand-in for UnityEngine.Resources and AsyncOperation: no asset store to unload from, so the operation is done at once.
+
+namespace UnityEngine
+{
+    public class AsyncOperation : YieldInstruction
+    {
+        public bool isDone => true;
+        public float progress => 1f;
+    }
+
+    public static class Resources
+    {
+        public static AsyncOperation UnloadUnusedAssets() => new AsyncOperation();
+    }
+}
