@@ -70,6 +70,44 @@ namespace Tests.Referencing
         }
 
         [Fact]
+        public void ColliderLookupsAndARaycastHitFallBackToTheParentOfTheHitCollider()
+        {
+            EngineLoop.Reset();
+            var f = new Family();
+            f.Self.transform.position = new Vector3(0f, 0f, 10f);
+            var box = f.Child.AddComponent<BoxCollider>();
+
+            Assert.True(Physics.Raycast(Vector3.zero, Vector3.forward, out var hit, 100f, ~0));
+            Assert.Same(box, hit.collider);
+            Assert.Same(f.Own, hit.GetPhysRef<Probe>());
+            Assert.Same(f.InChild, hit.GetPhysRef<ChildProbe>());
+            Assert.Same(f.InChild, box.GetRef<ChildProbe>());
+            Assert.Same(f.InParent, box.GetParentRef<ParentProbe>());
+            Assert.Same(f.InParent, box.GetPhysRef<ParentProbe>());
+            Assert.Same(f.InChild, f.Child.AddComponent<SphereCollider>().GetChildRef<ChildProbe>());
+
+            Assert.Null(box.GetRef<Late>());
+            f.Child.AddComponent<Late>();
+            Assert.Null(box.GetRef<Late>());
+            box.ClearComponentBinding();
+            Assert.NotNull(box.GetRef<Late>());
+        }
+
+        [Fact]
+        public void Collider2DLookupsFindOwnAndParentComponents()
+        {
+            var f = new Family();
+            var c2d = f.Child.AddComponent<Collider2D>();
+
+            Assert.Same(f.InChild, c2d.GetRef<ChildProbe>());
+            Assert.Same(f.Own, c2d.GetParentRef<Probe>());
+            Assert.Same(f.Own, c2d.GetPhysRef<Probe>());
+            Assert.Null(c2d.GetRef<Late>());
+            f.Child.AddComponent<Late>();
+            Assert.Null(c2d.GetRef<Late>());
+        }
+
+        [Fact]
         public void ClearingTheCacheOrABindingLetsALaterComponentBeFound()
         {
             var f = new Family();
