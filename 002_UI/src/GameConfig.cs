@@ -31,7 +31,7 @@ public class GameConfig
 		public long AmountPerTruck;
 		
 		/// <summary>
-		/// Defaults are 5%, 10% and 25%.
+		/// Defaults are 5%, 10% and 25%, in percent as HarvestedAmount is.
 		/// </summary>
 		public List<float> LevelThresholds;
 
@@ -40,9 +40,9 @@ public class GameConfig
 			this.AmountPerTruck      = 750L;
 
 			var thresholds = new List<float>();
-			thresholds.Add(0.05f);
-			thresholds.Add(0.1f);
-			thresholds.Add(0.25f);
+			thresholds.Add(5f);
+			thresholds.Add(10f);
+			thresholds.Add(25f);
 			this.LevelThresholds = thresholds;
 		}
 	}
@@ -120,6 +120,6 @@ public class GameConfig
 
 	public void SetVibroType(VibroTypes newType)
 	{
-		
+		HapticResponse = newType;
 	}
 }

@@ -44,7 +44,7 @@ namespace Core
 
         public void Reset()
         {
-            // Sheaves that were decommissioned elsewhere stay in this list until Reset.
+            // Sheaves decommissioned elsewhere may still be listed; Decommission skips them.
             foreach (var spawnedSheaf in _spawnedSheaf)
             {
                 spawnedSheaf.Decommission();
@@ -59,6 +59,8 @@ namespace Core
         /// </summary>
         public void GetNearestSheaf(List<Transform> buffer, Vector3 position, float maxDistance)
         {
+            // Collected sheaves went back to the pool: they are no longer targets.
+            _spawnedSheaf.RemoveAll(s => !s.IsCommissioned);
             if (_spawnedSheaf == null || _spawnedSheaf.Count <= 0)
             {
                 return;

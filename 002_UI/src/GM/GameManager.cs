@@ -206,6 +206,8 @@ namespace GM
 
         public void CancelRevive()
         {
+            // The revive screen's countdown and the revive timeout can both cancel; only the first counts.
+            if (_fsm.State != GameState.Revive) return;
             StopReviveTimer();
 
             playerMachine.ExplodeCarts();

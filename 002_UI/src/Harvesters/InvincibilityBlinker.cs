@@ -51,9 +51,9 @@ namespace Harvesters
 			_currentInvincibilityCycle++;
 			_direction = !_direction;
 
-			// Each completed fade flips direction, so the count runs one past the cycle setting
-			// before stopping; with 3 cycles the fourth completed fade ends it.
-			if (_currentInvincibilityCycle > _invincibilityCycles)
+			// Each completed fade flips direction; with 3 cycles the third fade, back up to the
+			// maximum alpha, ends it.
+			if (_currentInvincibilityCycle >= _invincibilityCycles)
 			{
 				UpdateSystem.StopUpdate(this);
 				return;

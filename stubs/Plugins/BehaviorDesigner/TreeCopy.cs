@@ -1,5 +1,4 @@
-// Replacement of what Behavior Designer's tree serialization does at run time: per-instance copies of a
-// tree's data and the list of Unity objects a tree refers to.
+// Replacement of Behavior Designer's tree serialization at run time: per-instance tree copies and the tree's Unity object list.
 using System;
 using System.Collections;
 using System.Collections.Generic;

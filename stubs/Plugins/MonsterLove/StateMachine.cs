@@ -1,5 +1,4 @@
-// Replacement of MonsterLove's StateMachine<T>: an enum-driven state machine that calls the owner's
-// <State>_Enter / <State>_Exit / <State>_Update methods, found by name.
+// Replacement of MonsterLove's StateMachine<T>: an enum state machine calling the owner's <State>_Enter/_Exit/_Update by name.
 using System;
 using System.Collections.Generic;
 using System.Reflection;

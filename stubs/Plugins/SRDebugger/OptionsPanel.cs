@@ -1,5 +1,4 @@
-// Replacement of SRDebugger's options panel (the tab that lists an options object's actions and values
-// and lets them be run or edited), as text: list the options, run one by name.
+// Replacement of SRDebugger's options panel (lists an options object's actions and values, runs or sets one), in text form.
 using System;
 using System.Collections.Generic;
 using System.Globalization;

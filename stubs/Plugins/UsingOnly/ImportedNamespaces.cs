@@ -1,6 +1,5 @@
-// Replacement of four outside namespaces the game imports but uses nothing from (NiceVibrations, Simple IAP
-// System's loader, RSG promises, Telnedex safety UI): a using directive needs its namespace to exist, so each
-// declares one internal marker type.
+// Replacement of four imported-but-unused namespaces (NiceVibrations, Simple IAP System loader, RSG promises, Telnedex safety UI).
+// A using directive needs its namespace to exist, so each declares one internal marker type and nothing else.
 namespace MoreMountains.NiceVibrations { internal static class NamespaceMarker { } }
 
 namespace SIS.Loader { internal static class NamespaceMarker { } }

@@ -33,15 +33,14 @@ namespace UI.InGame
 
 
         /// <summary>
-        /// Clamped to the last entry, so once every threshold has passed, the last one stays
-        /// current and fires again on each update at or below it.
+        /// Runs one past the last entry, so once every threshold has passed none fires again.
         /// </summary>
         protected int NextThresholdIndex
         {
             get { return m_ShownSecondsIndex; }
             set
             {
-                m_ShownSecondsIndex = Mathf.Clamp(value, 0, m_LastSeconds.Count > 0 ? m_LastSeconds.Count - 1 : 0);
+                m_ShownSecondsIndex = Mathf.Clamp(value, 0, m_LastSeconds.Count);
             }
         }
 
@@ -59,7 +58,7 @@ namespace UI.InGame
         {
             // Thresholds are expected in descending order; only one fires per update, even if time
             // jumps past several.
-            if (timeLeft <= NextThreshold)
+            if (NextThresholdIndex < m_LastSeconds.Count && timeLeft <= NextThreshold)
             {
                 ShowThreshold(NextThreshold);
                 NextThresholdIndex++;

@@ -25,6 +25,12 @@ namespace UI.MainMenu
 			Data.Hub.RequestExitPopup.Subscribe((x) => Toggle(true)).AddTo(this);
 		}
 
+		// The phone's back key asks for the popup.
+		void Update()
+		{
+			if (Input.GetKeyDown(KeyCode.Escape)) Data.Hub.RequestExitPopup.Fire();
+		}
+
 		void Toggle(bool state)
 		{
 			_root.SetActive(state);

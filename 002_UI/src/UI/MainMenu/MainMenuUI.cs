@@ -466,11 +466,11 @@ namespace UI.MainMenu
             // continuation set just above.
             mainMenuLevels.GotoLevel(lastOpenLevel - 1);
 
-            // Final level just opened: no next panel, input is released right away and no
-            // LevelUnlocked event fires.
+            // Final level just opened: no next panel and input is released right away.
             if (lastOpenLevel == cntLevels)
             {
                 unlockNextFieldUI.gameObject.SetActive(false);
+                Hub.LevelUnlocked.Fire(_levelsSettings.Levels[lastOpenLevel - 1]);
                 OnEndUnlockNextLevel();
                 return;
             }
