@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using Harvesters;
 using Host;
 using Host.Scene;
@@ -20,8 +21,34 @@ namespace Tests.Jobs
         {
             Environment.SetEnvironmentVariable("PLAYERPREFS_PATH", savePath ?? NewSavePath());
             PlayerPrefs.Reload();
-            typeof(GameData).GetProperty(nameof(GameData.Instance)).SetValue(null, null);
+            ResetGameStatics();
             return GameHost.Start(seed, scene);
+        }
+
+        /// <summary>A new launch is a new process: the game's static registries, instances and signals start empty.</summary>
+        private static void ResetGameStatics()
+        {
+            foreach (var type in typeof(GameData).Assembly.GetTypes().Where(t => !t.ContainsGenericParameters))
+            foreach (var f in type.GetFields(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic).Where(f => !f.IsLiteral))
+            {
+                var value = f.GetValue(null);
+                if (value == null) continue;
+                if (!f.IsInitOnly)
+                {
+                    if (!f.FieldType.IsValueType || f.Name.EndsWith("k__BackingField"))
+                        f.SetValue(null, f.FieldType.IsValueType ? Activator.CreateInstance(f.FieldType) : null);
+                    continue;
+                }
+                var subscribers = value.GetType().GetField("_subscribers", BindingFlags.Instance | BindingFlags.NonPublic);
+                if (subscribers != null)
+                {
+                    var list = subscribers.GetValue(value);
+                    var array = list.GetType().GetField("_subscriptions", BindingFlags.Instance | BindingFlags.NonPublic);
+                    array.SetValue(list, Array.CreateInstance(array.FieldType.GetElementType(), 0));
+                }
+                else if (value is Array a) Array.Clear(a);
+                else if (value is System.Collections.IEnumerable && value.GetType().GetMethod("Clear", Type.EmptyTypes) is MethodInfo clear) clear.Invoke(value, null);
+            }
         }
 
         public static string NewSavePath() => Path.Combine(Path.GetTempPath(), $"harvester-test-{Guid.NewGuid():N}.json");

@@ -33,8 +33,14 @@ namespace UnityEngine
         public static void LogError(object message, Object context) => Write("Error: ", message);
         public static void LogErrorFormat(string format, params object[] args) => Write("Error: ", string.Format(format, args));
         public static void LogErrorFormat(Object context, string format, params object[] args) => Write("Error: ", string.Format(format, args));
-        public static void LogException(Exception exception) => Write("Exception: ", exception);
-        public static void LogException(Exception exception, Object context) => Write("Exception: ", exception);
+        /// <summary>Logged exceptions are also kept in EngineLoop.Exceptions, so a run can show them.</summary>
+        public static void LogException(Exception exception)
+        {
+            EngineLoop.Exceptions.Add(exception);
+            Write("Exception: ", exception);
+        }
+
+        public static void LogException(Exception exception, Object context) => LogException(exception);
         public static void DrawLine(Vector3 start, Vector3 end) { }
         public static void DrawLine(Vector3 start, Vector3 end, Color color) { }
         public static void DrawLine(Vector3 start, Vector3 end, Color color, float duration) { }
