@@ -53,6 +53,7 @@ namespace Host.Scene
             }));
             AdjustTable = Asset<LevelAdjustmentTable>("lat_main", ("_data", new[]
             {
+                new AdjustData { From = 1, To = "level1" },
                 new AdjustData { From = 2, To = "level2" },
                 new AdjustData { From = 3, To = "level3" },
             }));
