@@ -188,7 +188,8 @@ namespace Host
             if (levels != null) sb.AppendLine($"level {levels.SelectedLevel} of {levels.TotalLevelCount} selected");
             var popups = EngineLoop.AllGameObjects.Where(g => g.activeInHierarchy && g.name.EndsWith("Popup")).Select(g => g.name);
             sb.AppendLine("popups: " + string.Join(", ", popups));
-            foreach (var t in Object.FindObjectsOfType<TMP_Text>().Where(t => !string.IsNullOrEmpty(t.text)))
+            // A text under a fully transparent canvas group (a list's hidden row) is not seen.
+            foreach (var t in Object.FindObjectsOfType<TMP_Text>().Where(t => !string.IsNullOrEmpty(t.text) && t.GetComponentInParent<CanvasGroup>()?.alpha != 0f))
                 sb.AppendLine($"  {t.name}: {t.text}");
             foreach (var i in Object.FindObjectsOfType<Image>().Where(i => i.name.EndsWith("Bar") || i.name.EndsWith("Fill")))
                 sb.AppendLine($"  [{i.name}] {i.fillAmount:P0}");
@@ -199,8 +200,13 @@ namespace Host
                 {
                     var p = h.transform.position;
                     sb.AppendLine($"  {(h.IsPlayer ? "*" : " ")}{Spawners.HarvesterSpawner.GetPlayerName(h)}: pos ({p.x:F1}, {p.z:F1}) heading {h.CurrentDirection:F0} " +
-                                  $"level {h.HarvesterLevel} trucks {h.TrailLength} share {h.HarvestedAmount:F1}%{(h.IsDead ? " DEAD" : "")}");
+                                  $"level {h.HarvesterLevel} trucks {h.TrailLength} share {h.HarvestedAmount:F1}%{(h.IsDead ? " DEAD" : "")}" +
+                                  // After a revive the body's collider stays off while the machine blinks.
+                                  $"{(h.IsRunning && !h.GetComponent<Collider>().enabled ? " invincible" : "")}");
                 }
+            var sheaves = Object.FindObjectsOfType<HarvestResources.Sheaf>();
+            if (sheaves.Length > 0)
+                sb.AppendLine($"  sheaves: {sheaves.Length} at " + string.Join(" ", sheaves.Select(s => $"({s.Position.x:F0}, {s.Position.z:F0})")));
             foreach (var e in EngineLoop.Exceptions) sb.AppendLine("  ! " + e.GetType().Name + ": " + e.Message);
             EngineLoop.Exceptions.Clear();
             return sb.ToString();
