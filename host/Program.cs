@@ -30,6 +30,8 @@ namespace Host
                 var said = host.Execute(line);
                 if (said.Length > 0) Console.WriteLine(said);
                 Console.Write(host.Describe());
+                // Application.Quit ends the app, as on a device.
+                if (UnityEngine.Application.QuitRequested) { Console.WriteLine("the game quit"); break; }
             }
             return 0;
         }

@@ -78,7 +78,8 @@ namespace Host.Scene
             var pauseRoot = Full(UiObj("PausePopup", pause.transform));
             Label("PauseTitle", pauseRoot.transform, "Paused");
             Put<PausePopup>(pause, ("_continueBtn", UiButton("ContinueButton", pauseRoot.transform, sfx: true)), ("_root", pauseRoot));
-            var exit = UiObj("Exit", root);
+            // The exit popup belongs to the main menu (UI.MainMenu): the back key asks for it there.
+            var exit = UiObj("Exit", menu.transform);
             var exitRoot = Full(UiObj("ExitPopup", exit.transform));
             Label("ExitTitle", exitRoot.transform, "Exit the game?");
             Put<ExitPopup>(exit, ("_exitBtn", UiButton("ExitButton", exitRoot.transform, sfx: true)),

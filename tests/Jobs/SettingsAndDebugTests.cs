@@ -1,0 +1,282 @@
+using System.IO;
+using System.Linq;
+using GM;
+using Host;
+using RuntimeSettings;
+using Skins;
+using TMPro;
+using UI.MainMenu;
+using UnityEngine;
+using Utility;
+using Xunit;
+using Object = UnityEngine.Object;
+
+namespace Tests.Jobs
+{
+    public class SettingsAndDebugTests
+    {
+        private static string Option(GameHost host, string line)
+        {
+            string said = host.Execute("option " + line);
+            Assert.Empty(EngineLoop.Exceptions);
+            return said;
+        }
+
+        private static bool PlateShows(string name) =>
+            Object.FindObjectsOfType<TMP_Text>().Any(t => t.name == "PlateName" && t.text == name);
+
+        [Fact]
+        public void TheSoundButtonFlipsTheStoredFlagAndPausesTheListenerAndBothTogglesAreKept()
+        {
+            var save = Play.NewSavePath();
+            var host = Play.Start(save);
+            host.Do("wait 1", "click SettingsButton");
+            Assert.True(Play.Shown("SettingsPopup"));
+
+            host.Do("click SoundButton", "click VibrationButton");
+            Assert.False(GameData.Instance.IsSfxOn);
+            Assert.True(AudioListener.pause);
+            Assert.False(GameData.IsVibroOn);
+            Assert.True(Play.Shown("SoundOffIcon") && Play.Shown("VibrationOffIcon"));
+
+            host.Do("click SoundButton");
+            Assert.True(GameData.Instance.IsSfxOn);
+            Assert.False(AudioListener.pause);
+            Assert.False(Play.Shown("SoundOffIcon"));
+            host.Do("click SoundButton", "click SettingsButton", "focus off");
+            Assert.False(Play.Shown("SettingsPopup"));
+
+            // The next launch (a new process: the listener playing) starts muted, with both off-icons shown.
+            AudioListener.pause = false;
+            host = Play.Start(save);
+            host.Do("wait 1", "click SettingsButton");
+            Assert.True(AudioListener.pause);
+            Assert.True(Play.Shown("SoundOffIcon") && Play.Shown("VibrationOffIcon"));
+        }
+
+        [Fact]
+        public void VibrationOffAsksForNoHapticAndTheDebugVibroTypeIsTheCrashHaptic()
+        {
+            var host = Play.Start();
+            Assert.Equal("Set VibroType = HeavyImpact.", Option(host, "VibroType HeavyImpact"));
+            Option(host, "SetVibroType");
+            Assert.Equal(VibroTypes.HeavyImpact, GameConfig.Instance.HapticResponse);
+            host.StartRound();
+            GameManager.Instance.Player.CheatDeath();
+            Assert.Equal("Heavy", Taptic.LastFeedback);
+
+            VibroWrapper.Vibrate(VibroTypes.Failure);
+            Assert.Equal("Warning", Taptic.LastFeedback);
+            GameData.IsVibroOn = false;
+            int count = Taptic.Count;
+            foreach (VibroTypes type in System.Enum.GetValues(typeof(VibroTypes))) VibroWrapper.Vibrate(type);
+            Assert.Equal(count, Taptic.Count);
+        }
+
+        [Fact]
+        public void ANameLosesDisallowedCharactersABlankOneRevertsAndTheNameIsShownOnThePlates()
+        {
+            var host = Play.Start();
+            host.Do("wait 1", "type NameField Bob😀 Иван#<>_1漢");
+            Assert.Equal("Bob Иван#<>_1", GameData.PlayerName);
+            Assert.Equal("Bob Иван#<>_1", Play.Text("NameText"));
+
+            host.Do("type NameField");
+            Assert.Equal("Bob Иван#<>_1", GameData.PlayerName);
+            var field = GameHost.Find("NameField").GetComponent<TMP_InputField>();
+            field.text = "  ";
+            field.onEndEdit.Invoke(field.text);
+            Assert.Equal("Bob Иван#<>_1", field.text);
+
+            host.StartRound();
+            Assert.True(PlateShows("Bob Иван#<>_1"));
+            Assert.StartsWith("Called", Option(host, "TriggerTimeout"));
+            Assert.Equal("Bob Иван#<>_1", Play.Text("LeaderboardMyName"));
+        }
+
+        [Fact]
+        public void LosingFocusInARoundPausesWithThePopupAndContinueResumesWhileOutsideARoundNothingPauses()
+        {
+            var save = Play.NewSavePath();
+            var host = Play.Start(save);
+            host.Do("wait 1", "type NameField Paula", "focus off");
+            Assert.Equal(1f, Time.timeScale);
+            Assert.False(Play.Shown("PausePopup"));
+            Assert.Contains("Paula", File.ReadAllText(save));
+
+            host.StartRound();
+            host.Do("focus off");
+            float left = GameManager.Instance.RoundTime;
+            host.Do("wait 1", "focus on");
+            Assert.Equal(0f, Time.timeScale);
+            Assert.True(Play.Shown("PausePopup"));
+            Assert.True(AudioListener.pause);
+            Assert.Equal(left, GameManager.Instance.RoundTime);
+
+            host.Do("click ContinueButton", "wait 1");
+            Assert.Equal(1f, Time.timeScale);
+            Assert.False(Play.Shown("PausePopup") || AudioListener.pause);
+            Assert.True(GameManager.Instance.RoundTime < left - 0.9f);
+
+            host.Do("pause on", "pause off");
+            Assert.Equal(0f, Time.timeScale);
+            host.Do("click ContinueButton");
+            Option(host, "TriggerTimeout");
+            host.Do("focus off", "pause on");
+            Assert.Equal(1f, Time.timeScale);
+            Assert.False(Play.Shown("PausePopup"));
+        }
+
+        [Fact]
+        public void ContinuingAPauseWhileMutedKeepsTheSoundOff()
+        {
+            var host = Play.Start();
+            host.Do("wait 1", "click SettingsButton", "click SoundButton");
+            host.StartRound();
+            host.Do("focus off", "click ContinueButton");
+            Assert.Equal(1f, Time.timeScale);
+            Assert.True(AudioListener.pause);
+        }
+
+        [Fact]
+        public void TheSettingsRegistryHoldsTheScenesAssetsAndTheWorldRankComesFromThem()
+        {
+            var host = Play.Start();
+            var scene = host.World();
+            Assert.True(SettingsManager.IsReady);
+            Assert.Same(scene.GameSettings, Settings.GameSettings);
+            Assert.Same(scene.UiSettings, Settings.UISettings);
+            Assert.Same(scene.Monetization, Settings.MonetizationSettings);
+            Assert.Same(scene.Fx, Settings.FXSettings);
+            Assert.Same(scene.Sfx, Settings.SFXSettings);
+            // A fresh player is placed by the score-0 entry of the leaderboard settings: 5000 + 0..499.
+            Assert.InRange(GameData.LeaderboardData.Position, 5000, 5499);
+        }
+
+        [Fact]
+        public void KillAllBotsAndTriggerTimeoutActOnARunningRound()
+        {
+            var host = Play.Start();
+            host.StartRound();
+            Assert.Equal("Called KillAllBots().", Option(host, "KillAllBots"));
+            Assert.All(Play.Machines(), m => Assert.Equal(!m.IsPlayer, m.IsDead));
+
+            Option(host, "TriggerTimeout");
+            Assert.Equal("GameOver", GameHost.StateName());
+            Assert.True(Play.Shown("TimeoutPopup"));
+        }
+
+        [Fact]
+        public void OutsideARoundTheRoundOptionsLeaveTheNextRoundWholeAndInARoundTheUnlockOptionsDoNothing()
+        {
+            var host = Play.Start();
+            host.Do("wait 1");
+            Option(host, "TriggerTimeout");
+            Option(host, "KillAllBots");
+            host.StartRound();
+            Assert.Equal("GamePlay", GameHost.StateName());
+            Assert.True(GameManager.Instance.RoundTime > 55f);
+            Assert.DoesNotContain(Play.Machines(), m => m.IsDead);
+
+            Option(host, "UnlockNextLevel");
+            Option(host, "LevelUnlockDebug");
+            Assert.Equal(1, host.World().Levels.GetLevelNumber(GameData.LastOpenLevel));
+        }
+
+        [Fact]
+        public void FromTheMenuTheUnlockOptionsOpenTheNextLevelAndScrollToIt()
+        {
+            var host = Play.Start();
+            host.Do("wait 1");
+            Option(host, "UnlockNextLevel");
+            Assert.Equal("level2", GameData.LastOpenLevel);
+            Assert.Equal(2, Object.FindObjectOfType<MainMenuLevels>().SelectedLevel);
+            host.Do("wait 1");
+            Option(host, "LevelUnlockDebug");
+            host.Do("wait 4");
+            Assert.Equal("level3", GameData.LastOpenLevel);
+            Assert.Equal(3, Object.FindObjectOfType<MainMenuLevels>().SelectedLevel);
+        }
+
+        [Fact]
+        public void TheRankOptionsMoveTheWorldRankDownToOneAndTheTimeScaleOptionsSetAndReset()
+        {
+            var host = Play.Start();
+            int rank = GameData.LeaderboardData.Position;
+            Option(host, "DecreaseLeaderboardPositionByFifty");
+            Assert.Equal(rank - 50, GameData.LeaderboardData.Position);
+            Option(host, "DecreaseLeaderboardPositionByTenThousand");
+            Assert.Equal(1, GameData.LeaderboardData.Position);
+            var data = GameData.LeaderboardData;
+            data.Position = 30;
+            GameData.LeaderboardData = data;
+            Option(host, "ForceLeaderboardToFirst");
+            Assert.Equal(1, GameData.LeaderboardData.Position);
+
+            Option(host, "TimeScale 2");
+            Option(host, "SetTimeScale");
+            float before = Time.time;
+            host.Do("wait 1");
+            Assert.Equal(2f, Time.time - before, 2);
+            Option(host, "ResetTimeScale");
+            Assert.Equal(1f, Time.timeScale);
+        }
+
+        [Fact]
+        public void ALowFrameRateOverTheAveragingTimeLowersTheQualityForGood()
+        {
+            var host = Play.Start();
+            QualitySettings.SetQualityLevel(2, true);
+            host.StartRound();
+            Option(host, "KillAllBots");
+            // One sample a second, averaged over 20 s against the limit of 15 fps: a slow 16 fps keeps the quality.
+            for (int i = 0; i < 21 * 16; i++) EngineLoop.Frame(1f / 16f);
+            Assert.Equal(2, QualitySettings.GetQualityLevel());
+            for (int i = 0; i < 21 * 5; i++) EngineLoop.Frame(0.2f);
+            Assert.Equal(0, QualitySettings.GetQualityLevel());
+
+            Option(host, "TriggerTimeout");
+            Assert.Equal(1, QualitySettings.GetQualityLevel());
+            host.Do("click CollectButton", "wait 3");
+            host.StartRound();
+            Assert.Equal(0, QualitySettings.GetQualityLevel());
+        }
+
+        [Fact]
+        public void BackInTheMenuAFrameAfterTheCleanupTheUnusedPooledObjectsAreDestroyed()
+        {
+            var host = Play.Start();
+            host.StartRound();
+            var bots = Play.Machines().Where(m => !m.IsPlayer).ToList();
+            Assert.True(ResourcesSystem.TotalPlantCost > 0);
+            string cached = StringCache.CachedString(123456);
+            Option(host, "TriggerTimeout");
+
+            host.Do("click CollectButton");
+            Assert.All(bots, b => Assert.False(b == null));
+            host.Do("wait 0.1");
+            Assert.All(bots, b => Assert.True(b == null));
+            Assert.Equal(0, ResourcesSystem.TotalPlantCost);
+            Assert.NotSame(cached, StringCache.CachedString(123456));
+            // The menu harvester's skin is in use and stays.
+            Assert.NotNull(host.World().MenuHarvester.GetComponentInChildren<SkinObject>());
+        }
+
+        [Fact]
+        public void BackInTheMenuShowsTheExitPopupExitSavesAndQuitsAndCancelHidesIt()
+        {
+            var save = Play.NewSavePath();
+            var host = Play.Start(save);
+            Application.QuitRequested = false;
+            host.Do("wait 1", "back");
+            Assert.True(Play.Shown("ExitPopup"));
+            host.Do("click ExitCancelButton");
+            Assert.False(Play.Shown("ExitPopup"));
+            Assert.False(Application.QuitRequested);
+
+            host.Do("type NameField Quinn", "back", "click ExitButton");
+            Assert.True(Application.QuitRequested);
+            Assert.Contains("Quinn", File.ReadAllText(save));
+        }
+    }
+}
