@@ -18,6 +18,7 @@ public class AIDebugManager : MonoBehaviour
     [SerializeField] private IngameManager     m_IngameManager;
     [SerializeField] private SheafManager      m_SheafManager;
     [SerializeField] private PlantData         m_SheafType;
+    [SerializeField] private Skins.SkinData    m_SkinData;
     [SerializeField] private float             m_MinSheafSpawnRadius = 1f;
     [SerializeField] private float             m_MaxSheafSpawnRadius = 1f;
     [SerializeField] private float             m_SpawnRadius = 1f;
@@ -41,6 +42,8 @@ public class AIDebugManager : MonoBehaviour
         if (!m_SpawnedAI.Contains(aiPlayer))
             m_SpawnedAI.Add(aiPlayer);
 
+        // Reset shows the skin, so the machine needs one first, as every spawn gives it.
+        aiPlayer.SetSkin(m_SkinData);
         aiPlayer.Reset();
         aiPlayer.SetSpawnPoint(GetSpawnPoint());
         aiPlayer.Run();

@@ -56,7 +56,8 @@ public class ChaseSheaf : Action
 				return TaskStatus.Running;
 			}
 
-			if (TargetActive && Vector3.Distance(m_Harvester.Position, target.position) <= MinChaseDistance.Value || m_TargetGathered)
+			// A target no longer active was collected (back in the pool): it is dropped.
+			if (!TargetActive || Vector3.Distance(m_Harvester.Position, target.position) <= MinChaseDistance.Value || m_TargetGathered)
 			{
 				SelectedSheaf.Value = null;
 			}

@@ -26,12 +26,17 @@ namespace Host.Scene
             var bots = Add<AIPlayersManager>(Systems, ("_prefab", BotPrefab));
             var sheaves = Add<SheafManager>(Systems);
             var debug = Add<AIDebugManager>(Systems,
-                ("m_AIManager", bots), ("m_IngameManager", ingame), ("m_SheafManager", sheaves), ("m_SheafType", Plants[0]),
+                ("m_AIManager", bots), ("m_IngameManager", ingame), ("m_SheafManager", sheaves), ("m_SheafType", Plants[0]), ("m_SkinData", _skins[0]),
                 ("m_MinSheafSpawnRadius", 2f), ("m_MaxSheafSpawnRadius", 6f), ("m_SpawnRadius", 3f), ("m_SpawnCount", 3));
             var cam = Obj("Main Camera", null, new Vector3(0f, 100f, 0f));
             cam.tag = "MainCamera";
             cam.transform.rotation = Quaternion.Euler(90f, 0f, 0f);
             MainCamera = Add<Camera>(cam);
+            // Orthographic, so a screen point (at the camera's depth 0) maps to the field's x and z under it.
+            MainCamera.orthographic = true;
+            MainCamera.orthographicSize = 60f;
+            // The machines register with it when enabled, as in the main scene.
+            Add<Visibility.VisibilitySystem>(Systems, ("_visibilityTestCamera", MainCamera));
             var canvas = UiObj("Canvas");
             Add<Canvas>(canvas);
             Btn("SpawnAIButton", canvas.transform, debug.SpawnAI);
