@@ -85,6 +85,12 @@ namespace Host
             {
                 return e.Message;
             }
+            catch (Exception e)
+            {
+                // As Unity's event system does, an exception in the game's handler is logged and the game goes on.
+                EngineLoop.Report(e is System.Reflection.TargetInvocationException t ? t.InnerException : e);
+                return "";
+            }
         }
 
         private sealed class HostError : Exception { public HostError(string m) : base(m) { } }
@@ -199,7 +205,7 @@ namespace Host
                 foreach (var h in Object.FindObjectsOfType<HarvesterMachine>().OrderBy(h => h.PlayerIndex))
                 {
                     var p = h.transform.position;
-                    sb.AppendLine($"  {(h.IsPlayer ? "*" : " ")}{Spawners.HarvesterSpawner.GetPlayerName(h)}: pos ({p.x:F1}, {p.z:F1}) heading {h.CurrentDirection:F0} " +
+                    sb.AppendLine($"  {(h.IsPlayer ? "*" : " ")}{(Object.FindObjectOfType<Spawners.HarvesterSpawner>() != null ? Spawners.HarvesterSpawner.GetPlayerName(h) : h.name)}: pos ({p.x:F1}, {p.z:F1}) heading {h.CurrentDirection:F0} " +
                                   $"level {h.HarvesterLevel} trucks {h.TrailLength} share {h.HarvestedAmount:F1}%{(h.IsDead ? " DEAD" : "")}" +
                                   // After a revive the body's collider stays off while the machine blinks.
                                   $"{(h.IsRunning && !h.GetComponent<Collider>().enabled ? " invincible" : "")}");
