@@ -129,9 +129,15 @@ namespace Tests.Jobs
             var host = Play.Start();
             GameConfig.Instance.RoundTime = 8f;
             host.StartRound();
-            host.Do("wait 5");
-            Assert.Equal("00", Play.Text("TimerMinutes"));
-            host.Do("wait 4");
+            var alert = ((List<DG.Tweening.DOTweenAnimation>)Host.Scene.SceneBuilder.Get(Object.FindObjectOfType<GameTimerUI>(), "m_Animations"))[0];
+            var alerts = new HashSet<DG.Tweening.Tween>();
+            while (GameHost.StateName() == "GamePlay")
+            {
+                host.Frame();
+                alerts.Add(alert.tween);
+            }
+            // One alert per last-seconds threshold (10, 5 and 3), none repeated after the last.
+            Assert.Equal(3, alerts.Count);
 
             Assert.Equal("GameOver", GameHost.StateName());
             Assert.True(Play.Shown("TimeoutPopup"));
