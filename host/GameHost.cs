@@ -21,6 +21,9 @@ namespace Host
     {
         public const float Step = 1f / 60f;
 
+        /// <summary>Game time of one frame: Step, or 1/n s after `fps n` (a slow device).</summary>
+        private float _step = Step;
+
         public Scene.SceneBuilder Scene { get; private set; }
 
         public static GameHost Start(int seed = 1, string scene = "main")
@@ -40,18 +43,18 @@ namespace Host
             return host;
         }
 
-        public void Frame() => EngineLoop.Frame(Step);
+        public void Frame() => EngineLoop.Frame(_step);
 
         public void Wait(float seconds)
         {
-            int frames = Math.Max(1, (int)Math.Round(seconds / Step));
+            int frames = Math.Max(1, (int)Math.Round(seconds / _step));
             for (int i = 0; i < frames; i++) Frame();
         }
 
         // ----- commands -----
 
         public const string Help =
-            "commands: wait <s> | click <object> | type <object> <text> | drag <object> <dy> | touch <x> <y> | move <x> <y> | " +
+            "commands: wait <s> | fps <n> | click <object> | type <object> <text> | drag <object> <dy> | touch <x> <y> | move <x> <y> | " +
             "release | focus on|off | pause on|off | back | option <name> [value] | options | screen | quit";
 
         /// <summary>Carries out one command line; returns what it has to say (an error line, or empty).</summary>
@@ -65,6 +68,7 @@ namespace Host
                 switch (cmd)
                 {
                     case "wait": Wait(Number(rest, "seconds")); return "";
+                    case "fps": return Fps(rest);
                     case "click": return Click(rest);
                     case "type": return Type(rest);
                     case "drag": return Drag(rest);
@@ -100,6 +104,14 @@ namespace Host
             if (!float.TryParse(text, NumberStyles.Float, CultureInfo.InvariantCulture, out var v))
                 throw new HostError($"missing or bad {what}: '{text}'");
             return v;
+        }
+
+        private string Fps(string rest)
+        {
+            float fps = Number(rest, "frames per second");
+            if (!(fps > 0f)) throw new HostError($"frames per second must be above 0, got '{rest}'");
+            _step = 1f / fps;
+            return "";
         }
 
         private static bool OnOff(string text) => text == "on" ? true : text == "off" ? false : throw new HostError($"expected on or off, got '{text}'");
@@ -187,7 +199,7 @@ namespace Host
         public string Describe()
         {
             var sb = new StringBuilder();
-            sb.AppendLine($"-- time {Time.time:F2}s  state {StateName()}");
+            sb.AppendLine($"-- time {Time.time:F2}s  state {StateName()}  quality {QualitySettings.GetQualityLevel()}");
             var screens = Object.FindObjectsOfType<WindowUI>().Where(w => w.IsActive).Select(w => w.ScreenType.ToString());
             sb.AppendLine("screens: " + string.Join(", ", screens));
             var levels = Object.FindObjectOfType<UI.MainMenu.MainMenuLevels>();

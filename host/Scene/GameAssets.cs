@@ -43,13 +43,16 @@ namespace Host.Scene
                 Skin("golden_sun", new Color(1f, 0.8f, 0.2f)),
                 Skin("golden_amber", new Color(0.95f, 0.6f, 0.1f)),
                 Skin("golden_sand", new Color(0.9f, 0.85f, 0.55f), hasWheels: false));
-            SkinGroups = Asset<SkinGroupList>("skinGroupLst_main", ("_skinGroups", new[] { classic, golden }), ("_defaultSkinGroup", classic));
+            var ruby = Group("ruby", "skinRuby", null,
+                Skin("ruby_deep", new Color(0.6f, 0.05f, 0.15f)),
+                Skin("ruby_rose", new Color(0.9f, 0.3f, 0.45f)));
+            SkinGroups = Asset<SkinGroupList>("skinGroupLst_main", ("_skinGroups", new[] { classic, golden, ruby }), ("_defaultSkinGroup", classic));
 
             Levels = Asset<LevelsSettings>("LevelsSettings", ("levels", new[]
             {
                 Level("level1", 2, new[] { (wheat, 70), (corn, 30) }),
                 Level("level2", 2, new[] { (wheat, 50), (corn, 50) }, new[] { (wheat, 1) }, golden),
-                Level("level3", 2, new[] { (wheat, 30), (corn, 70) }, new[] { (wheat, 2), (corn, 2) }),
+                Level("level3", 2, new[] { (wheat, 30), (corn, 70) }, new[] { (wheat, 2), (corn, 2) }, ruby),
             }));
             AdjustTable = Asset<LevelAdjustmentTable>("lat_main", ("_data", new[]
             {

@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using System.Linq;
 using Data;
 using GM;
-using Host.Scene;
 using Skins;
 using UI.MainMenu;
 using UnityEngine;
@@ -168,18 +167,17 @@ namespace Tests.Jobs
         {
             var host = Play.Start();
             var levels = host.World().Levels;
-            var golden = levels.Levels[1].SkinGroupToUnlock;
-            SceneBuilder.Set(levels.Levels[1], "_hasSkinGroupToUnlock", false);
-            SceneBuilder.Set(levels.Levels[2], "_skinGroupToUnlock", golden);
-            SceneBuilder.Set(levels.Levels[2], "_hasSkinGroupToUnlock", true);
             GameData.data.LastOpenLevelId = "level2";
 
             Option(host, "LevelUnlockDebug");
             host.Do("wait 4");
             Assert.Equal("level3", GameData.LastOpenLevel);
-            Assert.True(GameData.IsSkinUnlocked("golden"));
-            Assert.Equal("golden", SkinSystem.CurrentSkinGroup.Id);
-            Assert.True(Play.Shown("BoostPlate"));
+            Assert.True(GameData.IsSkinUnlocked("ruby"));
+            Assert.Equal("ruby", SkinSystem.CurrentSkinGroup.Id);
+            host.Do("click SkinsButton");
+            Assert.Equal("Ruby", Play.Text("SkinNameText"));
+            Assert.True(Play.Shown("SkinAppliedText"));
+            host.Do("click SkinsCloseButton");
             Assert.False(Play.Shown("UnlockNextField"));
             Assert.False(Play.Shown("InputBlocker"));
 

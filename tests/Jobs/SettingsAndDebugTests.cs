@@ -225,15 +225,18 @@ namespace Tests.Jobs
         [Fact]
         public void ALowFrameRateOverTheAveragingTimeLowersTheQualityForGood()
         {
-            var host = Play.Start();
+            // A seed on which the player, left alone, outlives both averaging windows.
+            var host = Play.Start(seed: 3);
             QualitySettings.SetQualityLevel(2, true);
             host.StartRound();
             Option(host, "KillAllBots");
             // One sample a second, averaged over 20 s against the limit of 15 fps: a slow 16 fps keeps the quality.
-            for (int i = 0; i < 21 * 16; i++) EngineLoop.Frame(1f / 16f);
+            host.Do("fps 16", "wait 21");
             Assert.Equal(2, QualitySettings.GetQualityLevel());
-            for (int i = 0; i < 21 * 5; i++) EngineLoop.Frame(0.2f);
+            Assert.StartsWith("frames per second must be above 0", host.Execute("fps 0"));
+            host.Do("fps 5", "wait 21");
             Assert.Equal(0, QualitySettings.GetQualityLevel());
+            Assert.Contains("quality 0", host.Describe());
 
             Option(host, "TriggerTimeout");
             Assert.Equal(1, QualitySettings.GetQualityLevel());

@@ -34,7 +34,7 @@ namespace Tests.Jobs
             Assert.True(Play.Shown("SkinsPopup"));
             Assert.False(Play.Shown("PlayButton"));
             Assert.Equal(24f, world.MainCamera.fieldOfView);
-            Assert.Equal(2, Object.FindObjectsOfType<HarvesterCellView3D>().Count(c => c.gameObject.activeInHierarchy));
+            Assert.Equal(3, Object.FindObjectsOfType<HarvesterCellView3D>().Count(c => c.gameObject.activeInHierarchy));
             Assert.True(Greyed(1));
             Assert.False(Greyed(0));
             host.Do("click SkinRightButton", "wait 1");
