@@ -14,9 +14,6 @@ namespace UniRx
         public static IDisposable Subscribe<T>(this IObservable<T> source, Action<T> onNext) =>
             System.ObservableExtensions.Subscribe(source, onNext);
 
-        public static IDisposable Subscribe<T>(this IObservable<T> source, Action<T> onNext, Action onCompleted) =>
-            System.ObservableExtensions.Subscribe(source, onNext, onCompleted);
-
         public static IObservable<T> Where<T>(this IObservable<T> source, Func<T, bool> predicate) =>
             Rx.Where(source, predicate);
 

@@ -12,8 +12,5 @@ namespace UniRx
         public override bool Equals(object obj) => obj is Unit;
         public override int GetHashCode() => 0;
         public override string ToString() => "()";
-
-        public static bool operator ==(Unit first, Unit second) => true;
-        public static bool operator !=(Unit first, Unit second) => false;
     }
 }

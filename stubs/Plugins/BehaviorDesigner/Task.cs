@@ -17,8 +17,6 @@ namespace BehaviorDesigner.Runtime.Tasks
         internal bool m_Running;
         internal int m_Pass;
 
-        /// <summary>The Behavior component running this task's tree.</summary>
-        public Behavior Owner => m_Owner;
         public GameObject gameObject => m_Owner != null ? m_Owner.gameObject : null;
         public Transform transform => m_Owner != null ? m_Owner.transform : null;
 

@@ -1,11 +1,10 @@
-// Stand-in for UnityEngine.AudioListener: the global pause and volume are kept so a run can read them; pause also
+// Stand-in for UnityEngine.AudioListener: the global pause is kept so a run can read it; it also
 // freezes the audio clock that AudioSource playback is timed on.
 namespace UnityEngine
 {
     public sealed class AudioListener : Behaviour
     {
         private static bool s_Pause;
-        private static float s_Volume = 1f;
         private static float s_PausedTotal;
         private static float s_PausedSince;
 
@@ -20,12 +19,6 @@ namespace UnityEngine
                 else s_PausedTotal += System.Math.Max(0f, now - s_PausedSince);
                 s_Pause = value;
             }
-        }
-
-        public static float volume
-        {
-            get => s_Volume;
-            set => s_Volume = Mathf.Clamp01(value);
         }
 
         /// <summary>Unscaled seconds during which the listener was not paused: the clock audio plays on.</summary>

@@ -10,13 +10,10 @@ namespace UnityEngine
         [SerializeField] private float m_Volume = 1f;
         [SerializeField] private float m_Pitch = 1f;
         [SerializeField] private bool m_Loop;
-        [SerializeField] private bool m_Mute;
         [SerializeField] private bool m_PlayOnAwake = true;
-        [SerializeField] private float m_SpatialBlend;
 
         private bool m_Playing;
         private float m_StartedAt;          // source clock when Play was called
-        private float m_OneShotsEndAt = float.NegativeInfinity;
         private bool m_Paused;
         private float m_PausedSince;        // audio clock when Pause was called
         private float m_PausedTotal;        // audio-clock seconds spent paused
@@ -24,10 +21,7 @@ namespace UnityEngine
         public AudioClip clip { get => m_Clip; set => m_Clip = value; }
         public float volume { get => m_Volume; set => m_Volume = Mathf.Clamp01(value); }
         public float pitch { get => m_Pitch; set => m_Pitch = value; }
-        public bool loop { get => m_Loop; set => m_Loop = value; }
-        public bool mute { get => m_Mute; set => m_Mute = value; }
         public bool playOnAwake { get => m_PlayOnAwake; set => m_PlayOnAwake = value; }
-        public float spatialBlend { get => m_SpatialBlend; set => m_SpatialBlend = Mathf.Clamp01(value); }
 
         // Seconds this source has been able to play: the audio clock minus the time it spent paused.
         private float SourceTime =>
@@ -41,16 +35,14 @@ namespace UnityEngine
         }
 
         /// <summary>True while the clip plays (until Stop when looping, else until its length has passed;
-        /// a clip of length 0 ends at once) or a one-shot is still sounding; false while paused.</summary>
+        /// a clip of length 0 ends at once); false while paused.</summary>
         public bool isPlaying
         {
             get
             {
                 if (m_Paused || !isActiveAndEnabled) return false;
-                float now = SourceTime;
-                if (now < m_OneShotsEndAt) return true;
                 if (!m_Playing || m_Clip == null) return false;
-                return m_Loop || now - m_StartedAt < Duration(m_Clip);
+                return m_Loop || SourceTime - m_StartedAt < Duration(m_Clip);
             }
         }
 
@@ -71,7 +63,6 @@ namespace UnityEngine
         {
             UnPause();
             m_Playing = false;
-            m_OneShotsEndAt = float.NegativeInfinity;
         }
 
         public void Pause()
@@ -86,24 +77,6 @@ namespace UnityEngine
             if (!m_Paused) return;
             m_PausedTotal += AudioListener.AudioTime - m_PausedSince;
             m_Paused = false;
-        }
-
-        public void PlayOneShot(AudioClip clip) => PlayOneShot(clip, 1f);
-
-        /// <summary>Plays 'clip' over whatever the source is playing; it keeps the source playing for its length.</summary>
-        public void PlayOneShot(AudioClip clip, float volumeScale)
-        {
-            if (clip == null)
-            {
-                Debug.LogWarning("PlayOneShot was called with a null AudioClip.");
-                return;
-            }
-            if (!isActiveAndEnabled)
-            {
-                Debug.LogWarning("Can not play a disabled audio source");
-                return;
-            }
-            m_OneShotsEndAt = Math.Max(m_OneShotsEndAt, SourceTime + Duration(clip));
         }
     }
 }

@@ -10,8 +10,6 @@ namespace UnityEngine
         private bool m_ActiveSelf = true;
         private Transform m_Transform;
 
-        public GameObject() : this("New Game Object") { }
-
         public GameObject(string name) : this(name, Array.Empty<Type>()) { }
 
         public GameObject(string name, params Type[] components)
@@ -28,7 +26,6 @@ namespace UnityEngine
         private GameObject(bool bare) { }
 
         public Transform transform => m_Transform;
-        public GameObject gameObject => this;
         public int layer { get; set; }
         public string tag { get; set; } = "Untagged";
         public bool isStatic { get; set; }
@@ -81,8 +78,7 @@ namespace UnityEngine
             SerializedFields.FillNulls(component);
             Attach(component);
             foreach (RequireComponent req in componentType.GetCustomAttributes(typeof(RequireComponent), true))
-                foreach (var t in new[] { req.m_Type0, req.m_Type1, req.m_Type2 })
-                    if (t != null && GetComponent(t) == null) AddComponent(t);
+                if (GetComponent(req.m_Type0) == null) AddComponent(req.m_Type0);
             EngineLoop.ComponentAdded(component);
             return component;
         }
@@ -115,8 +111,6 @@ namespace UnityEngine
             return list.ToArray();
         }
 
-        public T GetComponentInChildren<T>() => GetComponentInChildren<T>(false);
-
         public T GetComponentInChildren<T>(bool includeInactive)
         {
             var found = FindInChildren(typeof(T), includeInactive);
@@ -137,8 +131,6 @@ namespace UnityEngine
             }
             return null;
         }
-
-        public T[] GetComponentsInChildren<T>() => GetComponentsInChildren<T>(false);
 
         public T[] GetComponentsInChildren<T>(bool includeInactive)
         {
@@ -175,13 +167,6 @@ namespace UnityEngine
             for (Transform t = m_Transform; t != null; t = t.parent)
                 if (includeInactive || t.gameObject.activeInHierarchy) list.AddRange(t.gameObject.GetComponents<T>());
             return list.ToArray();
-        }
-
-        public static GameObject Find(string name)
-        {
-            foreach (var go in EngineLoop.AllGameObjects)
-                if (go.activeInHierarchy && go.name == name) return go;
-            return null;
         }
 
         // ----- cloning (used by Object.Instantiate) -----

@@ -46,10 +46,6 @@ namespace UnityEngine
             (T)CloneObject(original, parent, worldPositionStays, null);
         public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation) where T : Object =>
             (T)CloneObject(original, null, true, (position, rotation));
-        public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation, Transform parent) where T : Object =>
-            (T)CloneObject(original, parent, true, (position, rotation));
-        public static Object Instantiate(Object original) => CloneObject(original, null, false, null);
-        public static Object Instantiate(Object original, Transform parent) => CloneObject(original, parent, false, null);
 
         private static Object CloneObject(Object original, Transform parent, bool worldPositionStays, (Vector3 pos, Quaternion rot)? pose)
         {

@@ -36,8 +36,6 @@ namespace UnityEngine
                 found = true;
                 best = t;
                 hitInfo.m_Collider = c;
-                hitInfo.m_Distance = t;
-                hitInfo.m_Point = origin + dir * t;
                 hitInfo.m_Normal = n;
             }
             return found;

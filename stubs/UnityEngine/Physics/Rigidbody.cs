@@ -31,7 +31,6 @@ namespace UnityEngine
         }
 
         public Vector3 velocity { get => m_Velocity; set => m_Velocity = value; }
-        public Vector3 angularVelocity { get => m_AngularVelocity; set => m_AngularVelocity = value; }
 
         /// <summary>Pushes the body away from 'explosionPosition' (lowered by upwardsModifier, which lifts the push),
         /// fading linearly to nothing at 'explosionRadius'; bodies farther away are untouched. Applied as a force

@@ -47,7 +47,6 @@ namespace UnityEngine
         [SerializeField] private float m_Height = 2f;
         [SerializeField] private int m_Direction = 1;
 
-        public Vector3 center { get => m_Center; set => m_Center = value; }
         public float radius { get => m_Radius; set => m_Radius = value; }
         /// <summary>Full length along the capsule's axis, end caps included.</summary>
         public float height { get => m_Height; set => m_Height = value; }

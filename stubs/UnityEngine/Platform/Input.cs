@@ -1,5 +1,5 @@
 // Stand-in for UnityEngine.Input (the legacy input manager): the host feeds the mouse and key presses between frames;
-// "Down"/"Up" queries are true during exactly the one frame that follows the press or release.
+// "Down" queries are true during exactly the one frame that follows the press.
 using System.Collections.Generic;
 
 namespace UnityEngine
@@ -9,7 +9,6 @@ namespace UnityEngine
         private static bool s_MouseHeld;
         private static Vector3 s_MousePosition;
         private static int s_MouseDownFrame = -1;
-        private static int s_MouseUpFrame = -1;
         private static readonly Dictionary<KeyCode, int> s_KeyFrames = new Dictionary<KeyCode, int>();
 
         public static Vector3 mousePosition => s_MousePosition;
@@ -19,11 +18,6 @@ namespace UnityEngine
         /// <summary>Only the primary button (0) can be driven by the host.</summary>
         public static bool GetMouseButton(int button) => button == 0 && s_MouseHeld;
         public static bool GetMouseButtonDown(int button) => button == 0 && s_MouseDownFrame == Time.frameCount;
-        public static bool GetMouseButtonUp(int button) => button == 0 && s_MouseUpFrame == Time.frameCount;
-
-        /// <summary>KeyCode.Mouse0 follows the primary mouse button; a simulated key is held for its one frame.</summary>
-        public static bool GetKey(KeyCode key) =>
-            key == KeyCode.Mouse0 ? GetMouseButton(0) : KeyTapped(key);
 
         public static bool GetKeyDown(KeyCode key) =>
             key == KeyCode.Mouse0 ? GetMouseButtonDown(0) : KeyTapped(key);
@@ -38,10 +32,9 @@ namespace UnityEngine
             if (held == s_MouseHeld) return;
             s_MouseHeld = held;
             if (held) s_MouseDownFrame = Time.frameCount + 1;
-            else s_MouseUpFrame = Time.frameCount + 1;
         }
 
-        /// <summary>Stand-in: a tap of 'key' during the next frame (GetKeyDown and GetKey true then, false after).</summary>
+        /// <summary>Stand-in: a tap of 'key' during the next frame (GetKeyDown true then, false after).</summary>
         public static void SimulateKeyDown(KeyCode key)
         {
             s_KeyFrames[key] = Time.frameCount + 1;
@@ -52,7 +45,7 @@ namespace UnityEngine
         {
             s_MouseHeld = false;
             s_MousePosition = Vector3.zero;
-            s_MouseDownFrame = s_MouseUpFrame = -1;
+            s_MouseDownFrame = -1;
             s_KeyFrames.Clear();
             multiTouchEnabled = true;
         }

@@ -94,13 +94,6 @@ namespace UnityEngine
             return t.position + t.rotation * local;
         }
 
-        /// <summary>Pixels from the bottom-left of the screen, z = distance in front of the camera.</summary>
-        public Vector3 WorldToScreenPoint(Vector3 position)
-        {
-            Vector3 v = WorldToViewportPoint(position);
-            return new Vector3(v.x * Screen.width, v.y * Screen.height, v.z);
-        }
-
         /// <summary>The inverse of WorldToScreenPoint: z is the distance in front of the camera.</summary>
         public Vector3 ScreenToWorldPoint(Vector3 position)
         {

@@ -36,14 +36,10 @@ namespace UnityEngine
         }
 
         public static void SetGlobalFloat(string name, float value) => s_GlobalFloats[PropertyToID(name)] = value;
-        public static void SetGlobalFloat(int nameID, float value) => s_GlobalFloats[nameID] = value;
-        public static float GetGlobalFloat(string name) => GetGlobalFloat(PropertyToID(name));
-        public static float GetGlobalFloat(int nameID) => s_GlobalFloats.TryGetValue(nameID, out var v) ? v : 0f;
     }
 
     public class Material : Object
     {
-        private static readonly int s_ColorId = Shader.PropertyToID("_Color");
         private readonly Dictionary<int, Color> m_Colors = new Dictionary<int, Color>();
         private readonly Dictionary<int, float> m_Floats = new Dictionary<int, float>();
 
@@ -63,21 +59,7 @@ namespace UnityEngine
 
         public Shader shader { get; set; }
 
-        public Color color
-        {
-            get => GetColor(s_ColorId);
-            set => SetColor(s_ColorId, value);
-        }
-
         public void SetColor(int nameID, Color value) => m_Colors[nameID] = value;
-        public void SetColor(string name, Color value) => SetColor(Shader.PropertyToID(name), value);
-        public Color GetColor(int nameID) => m_Colors.TryGetValue(nameID, out var c) ? c : default;
-        public Color GetColor(string name) => GetColor(Shader.PropertyToID(name));
-
-        public void SetFloat(int nameID, float value) => m_Floats[nameID] = value;
-        public void SetFloat(string name, float value) => SetFloat(Shader.PropertyToID(name), value);
-        public float GetFloat(int nameID) => m_Floats.TryGetValue(nameID, out var f) ? f : 0f;
-        public float GetFloat(string name) => GetFloat(Shader.PropertyToID(name));
     }
 
     /// <summary>Per-renderer values laid over the materials; the renderer copies them when the block is set.</summary>
@@ -88,8 +70,6 @@ namespace UnityEngine
 
         public void SetColor(int nameID, Color value) => m_Colors[nameID] = value;
         public void SetFloat(int nameID, float value) => m_Floats[nameID] = value;
-        public Color GetColor(int nameID) => m_Colors.TryGetValue(nameID, out var c) ? c : default;
-        public float GetFloat(int nameID) => m_Floats.TryGetValue(nameID, out var f) ? f : 0f;
 
         public void Clear()
         {

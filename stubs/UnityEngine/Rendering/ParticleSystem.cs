@@ -1,5 +1,5 @@
-// Stand-in for UnityEngine.ParticleSystem: simulates nothing; keeps its play state, a count of emitted particles and the
-// module values set on it (modules are views that write through to their system, as in Unity).
+// Stand-in for UnityEngine.ParticleSystem: simulates nothing; keeps the module values set on it (modules are views
+// that write through to their system, as in Unity).
 using System;
 
 namespace UnityEngine
@@ -9,24 +9,10 @@ namespace UnityEngine
     public class ParticleSystem : Component
     {
         [SerializeField] private MinMaxGradient m_StartColor = new MinMaxGradient(Color.white);
-        private bool m_Playing;
-        private int m_ParticleCount;
 
         public MainModule main => new MainModule(this);
 
-        public bool isPlaying => m_Playing;
-
-        /// <summary>Particles emitted since the last Clear; they never expire in the stand-in.</summary>
-        public int particleCount => m_ParticleCount;
-
-        public void Play() => m_Playing = true;
-        public void Stop() => m_Playing = false;
-        public void Clear() => m_ParticleCount = 0;
-
-        public void Emit(int count)
-        {
-            if (count > 0) m_ParticleCount += count;
-        }
+        public void Emit(int count) { }
 
         public void Emit(EmitParams emitParams, int count) => Emit(count);
 
@@ -77,18 +63,6 @@ namespace UnityEngine
             {
                 get => m_Mode;
                 set => m_Mode = value;
-            }
-
-            public Color color
-            {
-                get => m_Color;
-                set => m_Color = value;
-            }
-
-            public Gradient gradient
-            {
-                get => m_Gradient;
-                set => m_Gradient = value;
             }
 
             public static implicit operator MinMaxGradient(Color color) => new MinMaxGradient(color);

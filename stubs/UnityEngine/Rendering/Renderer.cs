@@ -1,19 +1,12 @@
-// Stand-in for UnityEngine.Renderer and MeshRenderer: draw nothing, keep the materials, enabled flag and property block set on them.
+// Stand-in for UnityEngine.Renderer and MeshRenderer: draw nothing, keep the materials and property block set on them.
 using System;
 
 namespace UnityEngine
 {
     public class Renderer : Component
     {
-        [SerializeField] private bool m_Enabled = true;
         [SerializeField] private Material[] m_Materials = Array.Empty<Material>();
         private MaterialPropertyBlock m_PropertyBlock;
-
-        public bool enabled
-        {
-            get => m_Enabled;
-            set => m_Enabled = value;
-        }
 
         /// <summary>The first material slot; setting it fills slot 0 (creating it if the renderer has none) and keeps the others.</summary>
         public Material sharedMaterial
@@ -39,14 +32,6 @@ namespace UnityEngine
             if (properties == null) { m_PropertyBlock = null; return; }
             m_PropertyBlock ??= new MaterialPropertyBlock();
             m_PropertyBlock.CopyFrom(properties);
-        }
-
-        /// <summary>Fills 'dest' with the values last set through SetPropertyBlock (empty if none).</summary>
-        public void GetPropertyBlock(MaterialPropertyBlock dest)
-        {
-            if (dest == null) throw new ArgumentNullException(nameof(dest));
-            if (m_PropertyBlock == null) dest.Clear();
-            else dest.CopyFrom(m_PropertyBlock);
         }
     }
 

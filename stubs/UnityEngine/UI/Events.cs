@@ -18,19 +18,14 @@ namespace UnityEngine.Events
             if (call != null) m_Listeners.Add(call);
         }
 
-        internal void Remove(Delegate call) => m_Listeners.RemoveAll(d => d.Equals(call));
-
         /// <summary>The listeners as they are when Invoke starts: adding or removing one during the call affects the next Invoke.</summary>
         internal Delegate[] Snapshot() => m_Listeners.ToArray();
-
-        public void RemoveAllListeners() => m_Listeners.Clear();
     }
 
     [Serializable]
     public class UnityEvent : UnityEventBase
     {
         public void AddListener(UnityAction call) => Add(call);
-        public void RemoveListener(UnityAction call) => Remove(call);
 
         public void Invoke()
         {
@@ -42,7 +37,6 @@ namespace UnityEngine.Events
     public abstract class UnityEvent<T0> : UnityEventBase
     {
         public void AddListener(UnityAction<T0> call) => Add(call);
-        public void RemoveListener(UnityAction<T0> call) => Remove(call);
 
         public void Invoke(T0 arg0)
         {

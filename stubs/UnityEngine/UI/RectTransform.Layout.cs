@@ -28,13 +28,6 @@ namespace UnityEngine
             set => m_SizeDelta = value;
         }
 
-        /// <summary>The point the rectangle is placed and scaled around, 0..1 across its width and height.</summary>
-        public Vector2 pivot
-        {
-            get => m_Pivot;
-            set => m_Pivot = value;
-        }
-
         /// <summary>The pivot's offset from the anchor point inside the parent. Kept in the Transform's local position
         /// (x, y), so setting either one moves the other, and Instantiate keeps it with the local position.</summary>
         public Vector2 anchoredPosition

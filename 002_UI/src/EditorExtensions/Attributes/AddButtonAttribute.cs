@@ -8,19 +8,10 @@ namespace EditorExtensions.Attributes
     [AttributeUsage(AttributeTargets.Class, AllowMultiple = true)]
     public class AddButtonAttribute : Attribute
     {
-        public readonly string Label;
-        public readonly string MethodName;
-        public readonly int Order;
-        public readonly bool PlayModeOnly;
-
         /// <param name="order">Buttons are drawn in ascending order.</param>
         /// <param name="playModeOnly">Shows the button only while the game is playing.</param>
         public AddButtonAttribute(string label, string methodName, int order = 0, bool playModeOnly = false)
         {
-            Label = label;
-            MethodName = methodName;
-            Order = order;
-            PlayModeOnly = playModeOnly;
         }
     }
 }

@@ -10,15 +10,9 @@ namespace EditorExtensions.Attributes
     [AttributeUsage(AttributeTargets.Field)]
     public class FoldOutStartAttribute : PropertyAttribute
     {
-        public readonly string Name;
-        public readonly int FontSize;
-
         /// <param name="fontSize">Size of the group title; 0 keeps the inspector's default.</param>
         public FoldOutStartAttribute(string name, int fontSize = 0, int order = 0)
         {
-            Name = name;
-            FontSize = fontSize;
-            this.order = order;
         }
     }
 }
