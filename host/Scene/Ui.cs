@@ -38,26 +38,26 @@ namespace Host.Scene
         private void BuildUi()
         {
             _fontMaterial = Mat("TMP Font Material");
-            Put<EventSystem>(Obj("EventSystem"));
+            Add<EventSystem>(Obj("EventSystem"));
 
             var canvasGo = UiObj("Canvas");
             var canvasRt = (RectTransform)canvasGo.transform;
             canvasRt.sizeDelta = new Vector2(1080f, 1920f);
-            UiCanvas = Put<Canvas>(canvasGo);
+            UiCanvas = Add<Canvas>(canvasGo);
             UiCanvas.renderMode = RenderMode.ScreenSpaceOverlay;
             var root = canvasGo.transform;
 
             // Prefabs the UI clones.
             var giftPrefab = UiPrefab("GiftBox");
-            Put<GiftBox>(giftPrefab);
+            Add<GiftBox>(giftPrefab);
             var plantCollected = UiPrefab("PlantCollected");
-            Put<Image>(plantCollected);
-            Put<PlantCollectedItem>(plantCollected);
+            Add<Image>(plantCollected);
+            Add<PlantCollectedItem>(plantCollected);
             var cellPrefab = UiPrefab("SkinCell");
-            Put<HarvesterCellView3D>(cellPrefab, ("_modelRoot", UiObj("SkinCellModel", cellPrefab.transform).transform));
+            Add<HarvesterCellView3D>(cellPrefab, ("_modelRoot", UiObj("SkinCellModel", cellPrefab.transform).transform));
             var levelUpPrefab = UiPrefab("LevelUpItem");
             var levelUpRoot = UiObj("LevelUpRoot", levelUpPrefab.transform);
-            Put<LevelUpItem>(levelUpPrefab, ("_levelText", Label("LevelUpText", levelUpRoot.transform, "Level up!")), ("_root", levelUpRoot.transform));
+            Add<LevelUpItem>(levelUpPrefab, ("_levelText", Label("LevelUpText", levelUpRoot.transform, "Level up!")), ("_root", levelUpRoot.transform));
             var platePrefab = UiPrefab("PlayerPlate");
             var plateOsd = Osd(platePrefab, "Plate", showPercentage: false);
             var lbItemPrefab = LeaderboardItemObj("LeaderboardItem", "Leaderboard", null);
@@ -77,17 +77,17 @@ namespace Host.Scene
             var pause = UiObj("Pause", root);
             var pauseRoot = Full(UiObj("PausePopup", pause.transform));
             Label("PauseTitle", pauseRoot.transform, "Paused");
-            Put<PausePopup>(pause, ("_continueBtn", UiButton("ContinueButton", pauseRoot.transform, sfx: true)), ("_root", pauseRoot));
+            Add<PausePopup>(pause, ("_continueBtn", UiButton("ContinueButton", pauseRoot.transform, sfx: true)), ("_root", pauseRoot));
             // The exit popup belongs to the main menu (UI.MainMenu): the back key asks for it there.
             var exit = UiObj("Exit", menu.transform);
             var exitRoot = Full(UiObj("ExitPopup", exit.transform));
             Label("ExitTitle", exitRoot.transform, "Exit the game?");
-            Put<ExitPopup>(exit, ("_exitBtn", UiButton("ExitButton", exitRoot.transform, sfx: true)),
+            Add<ExitPopup>(exit, ("_exitBtn", UiButton("ExitButton", exitRoot.transform, sfx: true)),
                 ("_cancelBtn", UiButton("ExitCancelButton", exitRoot.transform, sfx: true)), ("_root", exitRoot));
             var splash = UiObj("SplashBlocker", root);
-            Put<SplashOverlayBlocker>(splash, ("_root", Full(UiObj("SplashOverlay", splash.transform))));
+            Add<SplashOverlayBlocker>(splash, ("_root", Full(UiObj("SplashOverlay", splash.transform))));
 
-            UiManager = Put<UIManager>(canvasGo,
+            UiManager = Add<UIManager>(canvasGo,
                 ("_allScreens", new List<WindowUI> { menu, hud, revive, loading, waiting }),
                 ("gamePlayHUD", hud), ("loadingScreen", loading), ("waitingScreen", waiting));
         }
@@ -107,41 +107,41 @@ namespace Host.Scene
 
             // The level list: a vertical drag area scrolling a world root with one MenuLevel per level.
             var listGo = Full(UiObj("LevelList", m));
-            Put<Image>(listGo);
-            var drag = Put<DragEventController>(listGo);
+            Add<Image>(listGo);
+            var drag = Add<DragEventController>(listGo);
             var world = UiObj("LevelWorld", listGo.transform);
             var levels = new List<MenuLevel>();
             for (int i = 1; i <= Levels.Levels.Count; i++)
             {
                 var levelGo = UiObj("Level" + i, world.transform);
                 levelGo.transform.localPosition = new Vector3(0f, (i - 1) * 1326f, 0f);
-                levels.Add(Put<MenuLevel>(levelGo, ("plant", UiObj($"Level{i}Plant", levelGo.transform).transform),
+                levels.Add(Add<MenuLevel>(levelGo, ("plant", UiObj($"Level{i}Plant", levelGo.transform).transform),
                     ("barRoot", UiObj($"Level{i}BarRoot", levelGo.transform).transform)));
             }
-            var menuLevels = Put<MainMenuLevels>(listGo, ("worldRoot", (RectTransform)world.transform), ("dragEventController", drag),
+            var menuLevels = Add<MainMenuLevels>(listGo, ("worldRoot", (RectTransform)world.transform), ("dragEventController", drag),
                 ("menuLevels", levels), ("_giftPrefab", giftPrefab), ("moveSpeed", 3000f));
 
             // The player's harvester in its skin, parked on the selected open level.
             var harvGo = UiObj("MenuHarvester", m);
             var gift = UiObj("MenuHarvesterGift", harvGo.transform);
-            MenuHarvester = Put<HarvesterUI>(harvGo, ("_giftGO", gift), ("_unpackVFX", UiObj("MenuHarvesterUnpackVFX", harvGo.transform)));
+            MenuHarvester = Add<HarvesterUI>(harvGo, ("_giftGO", gift), ("_unpackVFX", UiObj("MenuHarvesterUnpackVFX", harvGo.transform)));
 
             // Best % of the selected level (moved under that level's bar root).
             var bestGo = UiObj("BestBarPanel", m);
-            var bestBar = Put<BestBarUI>(bestGo, ("valueImage", Img("BestBar", bestGo.transform, 0f)),
+            var bestBar = Add<BestBarUI>(bestGo, ("valueImage", Img("BestBar", bestGo.transform, 0f)),
                 ("valueText", Label("BestText", bestGo.transform)), ("rectTr", (RectTransform)bestGo.transform), ("_targetGO", bestGo));
 
             // Everything the skins screen hides while it is open.
             var elements = Full(UiObj("MenuElements", m));
             var e = elements.transform;
-            var field = Put<TMP_InputField>(UiObj("NameField", e));
+            var field = Add<TMP_InputField>(UiObj("NameField", e));
             // TMP_InputField shows its text through a child text component, which it keeps in step.
             var nameText = Label("NameText", field.transform);
             field.onValueChanged.AddListener(_ => nameText.text = field.text);
 
             var settingsGo = UiObj("SettingsPanel", e);
             var settingsRoot = UiObj("SettingsPopup", settingsGo.transform);
-            var settings = Put<SettingsPanel>(settingsGo, ("_root", settingsRoot));
+            var settings = Add<SettingsPanel>(settingsGo, ("_root", settingsRoot));
             var soundBtn = UiButton("SoundButton", settingsRoot.transform);
             var soundOff = Img("SoundOffIcon", soundBtn.transform);
             Label("SoundOffLabel", soundOff.transform, "sound off");
@@ -155,10 +155,10 @@ namespace Host.Scene
             var plantItems = Enumerable.Range(1, slots).Select(i =>
             {
                 var item = UiObj("UnlockPlant" + i, unlockGo.transform);
-                return Put<PlantItemUI>(item, ("plantIcon", Img($"UnlockPlant{i}Icon", item.transform)),
+                return Add<PlantItemUI>(item, ("plantIcon", Img($"UnlockPlant{i}Icon", item.transform)),
                     ("curCountText", Label($"UnlockPlant{i}Count", item.transform)), ("needCountText", Label($"UnlockPlant{i}Need", item.transform)));
             }).ToList();
-            var unlock = Put<UnlockNextFieldUI>(unlockGo, ("plantItems", plantItems));
+            var unlock = Add<UnlockNextFieldUI>(unlockGo, ("plantItems", plantItems));
 
             var playBtn = UiButton("PlayButton", e);
             var settingsBtn = UiButton("SettingsButton", e);
@@ -166,15 +166,15 @@ namespace Host.Scene
 
             // Boost plate shown when a gift is unpacked; scales in and out.
             var plateGo = UiObj("BoostPlate", m);
-            var boostPlate = Put<BoostDescriptionPlate>(plateGo, ("_percentageText", Label("BoostPercentText", plateGo.transform)),
+            var boostPlate = Add<BoostDescriptionPlate>(plateGo, ("_percentageText", Label("BoostPercentText", plateGo.transform)),
                 ("_descriptionText", Label("BoostDescriptionText", plateGo.transform)));
-            var plateTweener = Put<ABScaler>(plateGo);
+            var plateTweener = Add<ABScaler>(plateGo);
 
             var plantRoot = UiObj("PlantFlyRoot", m);
             var blocker = Full(UiObj("InputBlocker", m));
-            Put<Image>(blocker);
+            Add<Image>(blocker);
 
-            var menu = Put<MainMenuUI>(menuGo, ("rootView", menuGo), ("mainMenuLevels", menuLevels), ("nameInputField", field),
+            var menu = Add<MainMenuUI>(menuGo, ("rootView", menuGo), ("mainMenuLevels", menuLevels), ("nameInputField", field),
                 ("settingsPanel", settings), ("soundOffIcon", soundOff), ("vibroOffIcon", vibroOff), ("unlockNextFieldUI", unlock),
                 ("_elementsColor", new Color(0.36f, 0.74f, 0.25f, 1f)), ("bestBar", bestBar), ("disableInputObj", blocker),
                 ("harvester", MenuHarvester), ("_boostPlate", boostPlate), ("_boostPlateTweener", plateTweener),
@@ -185,7 +185,7 @@ namespace Host.Scene
             vibroBtn.onClick.AddListener(menu.OnVibroBtnClick);
             field.onValueChanged.AddListener(_ => menu.OnNameChanged());
             field.onEndEdit.AddListener(menu.OnNameEndEdit);
-            Put<SkinBtnInteractability>(skinsBtn.gameObject, ("_levels", menuLevels), ("_mainMenuUI", menu), ("_btn", skinsBtn));
+            Add<SkinBtnInteractability>(skinsBtn.gameObject, ("_levels", menuLevels), ("_mainMenuUI", menu), ("_btn", skinsBtn));
 
             BuildSkinScreen(m, elements, skinsBtn, cellPrefab);
             return menu;
@@ -196,7 +196,7 @@ namespace Host.Scene
             // The 3D carousel of skin groups.
             var previewGo = UiObj("SkinPreview", m);
             var previewRoot = UiObj("SkinPreviewRoot", previewGo.transform);
-            Put<HarvesterPreview>(previewGo, ("_root", previewRoot), ("_skinsList", SkinGroups), ("_lockedMaterial", Mat("Locked")),
+            Add<HarvesterPreview>(previewGo, ("_root", previewRoot), ("_skinsList", SkinGroups), ("_lockedMaterial", Mat("Locked")),
                 ("NodePrefab", cellPrefab), ("CenterPoint", UiObj("SkinCenterPoint", previewRoot.transform).transform),
                 ("NodesRoot", UiObj("SkinNodes", previewRoot.transform).transform), ("DistanceBetweenNodes", 3f));
 
@@ -204,12 +204,12 @@ namespace Host.Scene
             var s = Full(UiObj("SkinsPopup", screenGo.transform)).transform;
             var nameGo = UiObj("SkinName", s);
             var descGo = UiObj("SkinBoostPlate", s);
-            var desc = Put<BoostDescriptionPlate>(descGo, ("_percentageText", Label("SkinBoostPercentText", descGo.transform)),
+            var desc = Add<BoostDescriptionPlate>(descGo, ("_percentageText", Label("SkinBoostPercentText", descGo.transform)),
                 ("_descriptionText", Label("SkinBoostDescriptionText", descGo.transform)));
             var left = UiButton("SkinLeftButton", s, sfx: true);
             var right = UiButton("SkinRightButton", s, sfx: true);
             var select = UiButton("SkinSelectButton", s, sfx: true);
-            Put<SkinScreen>(screenGo, ("_root", s.gameObject), ("_mainMenuElementsRoot", elements), ("_openSkinScreenBtn", openBtn),
+            Add<SkinScreen>(screenGo, ("_root", s.gameObject), ("_mainMenuElementsRoot", elements), ("_openSkinScreenBtn", openBtn),
                 ("_openScreenBtnGO", openBtn.gameObject), ("_closeSkinScreenBtn", UiButton("SkinsCloseButton", s, sfx: true)),
                 ("_nameGO", nameGo), ("_nameText", Label("SkinNameText", nameGo.transform)), ("_descPlate", desc), ("_descPlateGO", descGo),
                 ("_arrowLeft", Arrow(left)), ("_arrowLeftBtn", left), ("_arrowRight", Arrow(right)), ("_arrowRightBtn", right),
@@ -219,7 +219,7 @@ namespace Host.Scene
                 ("_elementsColor", new Color(0.36f, 0.74f, 0.25f, 1f)));
         }
 
-        private static PreviewArrow Arrow(Button b) => Put<PreviewArrow>(b.gameObject, ("_arrowArea", (RectTransform)b.transform));
+        private static PreviewArrow Arrow(Button b) => Add<PreviewArrow>(b.gameObject, ("_arrowArea", (RectTransform)b.transform));
 
         // ----- in-round HUD -----
 
@@ -238,37 +238,37 @@ namespace Host.Scene
                 ((RectTransform)plateGo.transform).sizeDelta = new Vector2(300f, 60f);
                 var name = Label("RankName", plateGo.transform);
                 var percent = Label("RankPercent", plateGo.transform);
-                Put<RankPlateUI>(plateGo, ("m_Root", (RectTransform)plateGo.transform), ("_background", (RectTransform)bg.transform),
+                Add<RankPlateUI>(plateGo, ("m_Root", (RectTransform)plateGo.transform), ("_background", (RectTransform)bg.transform),
                     ("_backgroundGO", bg.gameObject), ("_percentageText", percent), ("_playerText", name),
                     ("_textsToColor", new List<TMP_Text> { name, percent }));
             }
-            Put<RankerManager>(hudGo, ("m_PlateOffset", new Vector2(0f, -10f)), ("_initialOffset", new Vector2(-380f, 900f)));
+            Add<RankerManager>(hudGo, ("m_PlateOffset", new Vector2(0f, -10f)), ("_initialOffset", new Vector2(-380f, 900f)));
 
             var timerGo = UiObj("Timer", h);
             var lastSeconds = Label("LastSecondsText", timerGo.transform);
             // The last-seconds alert: a pulse of the text, rebuilt and replayed at each threshold.
-            var alert = Put<DOTweenAnimation>(lastSeconds.gameObject, ("target", lastSeconds.transform), ("endValueV3", Vector3.one * 1.3f),
+            var alert = Add<DOTweenAnimation>(lastSeconds.gameObject, ("target", lastSeconds.transform), ("endValueV3", Vector3.one * 1.3f),
                 ("duration", 0.25f), ("loops", 2), ("loopType", LoopType.Yoyo), ("autoKill", false), ("autoPlay", false));
-            var timer = Put<GameTimerUI>(timerGo, ("m_TimerFiller", Img("TimerBar", timerGo.transform)), ("m_LastSecText", lastSeconds),
+            var timer = Add<GameTimerUI>(timerGo, ("m_TimerFiller", Img("TimerBar", timerGo.transform)), ("m_LastSecText", lastSeconds),
                 ("m_LastSeconds", new List<int> { 10, 5, 3 }), ("m_Animations", new List<DOTweenAnimation> { alert }),
                 ("_minutesText", Label("TimerMinutes", timerGo.transform)), ("_secondsText", Label("TimerSeconds", timerGo.transform)));
             var mine = Osd(UiObj("MyProgress", h), "My", showPercentage: true);
 
             var osdGo = Full(UiObj("OSD", h));
-            Put<OSDManager>(osdGo, ("m_Prefab", platePrefab), ("m_Root", (RectTransform)osdGo.transform), ("_canvas", UiCanvas),
+            Add<OSDManager>(osdGo, ("m_Prefab", platePrefab), ("m_Root", (RectTransform)osdGo.transform), ("_canvas", UiCanvas),
                 ("_canvasTrm", canvasRt), ("_camera", MainCamera));
 
             var levelUp = UiObj("LevelUp", h);
-            Put<LevelUpPanel>(levelUp, ("_levelUpItem", levelUpPrefab));
+            Add<LevelUpPanel>(levelUp, ("_levelUpItem", levelUpPrefab));
 
             var area = Full(UiObj("JoystickArea", h));
             var stick = UiObj("Joystick", area.transform);
             var handle = UiObj("JoystickHandle", stick.transform);
-            Put<JoystickUI>(area, ("_boundToRect", (RectTransform)area.transform), ("_camera", UiCamera), ("_root", (RectTransform)stick.transform),
+            Add<JoystickUI>(area, ("_boundToRect", (RectTransform)area.transform), ("_camera", UiCamera), ("_root", (RectTransform)stick.transform),
                 ("_rootGO", stick), ("_boundHandleTo", (RectTransform)stick.transform), ("_handleRoot", (RectTransform)handle.transform),
                 ("_rootCanvas", UiCanvas));
 
-            return Put<GamePlayUI>(hudGo, ("rootView", hudGo), ("timer", timer), ("m_BestScore", mine));
+            return Add<GamePlayUI>(hudGo, ("rootView", hudGo), ("timer", timer), ("m_BestScore", mine));
         }
 
         /// <summary>A name/progress plate: the HUD's own one ("My...") or the one over each machine ("Plate...").</summary>
@@ -276,8 +276,8 @@ namespace Host.Scene
         {
             var t = go.transform;
             var percent = Label(prefix + "Percent", t);
-            return Put<PlayerOSDUI>(go, ("m_Root", (RectTransform)t), ("m_PlayerNameText", Label(prefix + "Name", t)),
-                ("m_ProgressBar", Put<Slider>(UiObj(prefix + "ProgressBar", t))), ("_showPercentage", showPercentage),
+            return Add<PlayerOSDUI>(go, ("m_Root", (RectTransform)t), ("m_PlayerNameText", Label(prefix + "Name", t)),
+                ("m_ProgressBar", Add<Slider>(UiObj(prefix + "ProgressBar", t))), ("_showPercentage", showPercentage),
                 ("m_Offset", new Vector2(0f, 80f)), ("_percentageText", percent), ("_percentageTextGO", percent.gameObject));
         }
 
@@ -288,7 +288,7 @@ namespace Host.Scene
             var go = Full(UiObj("ReviveScreen", root));
             var timerRoot = UiObj("ReviveTimer", go.transform);
             var noThanks = UiButton("NoThanksButton", go.transform);
-            var revive = Put<ReviveScreen>(go, ("rootView", go), ("timerRoot", timerRoot), ("reviveBtn", UiButton("ReviveButton", go.transform)),
+            var revive = Add<ReviveScreen>(go, ("rootView", go), ("timerRoot", timerRoot), ("reviveBtn", UiButton("ReviveButton", go.transform)),
                 ("noThanksBtn", noThanks), ("timerImage", Img("ReviveTimerBar", timerRoot.transform)),
                 ("timerText", Label("ReviveTimerText", timerRoot.transform)), ("_elementsColor", new Color(0.36f, 0.74f, 0.25f, 1f)));
             noThanks.onClick.AddListener(revive.OnNoThanksBtnClick);
@@ -307,26 +307,26 @@ namespace Host.Scene
             var items = Plants.Select((p, i) =>
             {
                 var item = UiObj("EarnedPlant" + (i + 1), panel.transform);
-                return Put<GOPlantItemUI>(item, ("plantIcon", Img($"EarnedPlant{i + 1}Icon", item.transform)),
+                return Add<GOPlantItemUI>(item, ("plantIcon", Img($"EarnedPlant{i + 1}Icon", item.transform)),
                     ("earnedCountText", Label($"EarnedPlant{i + 1}Count", item.transform)));
             }).ToList();
-            var harvestPanel = Put<GOHarvestPanelUI>(panel, ("plantItems", items));
+            var harvestPanel = Add<GOHarvestPanelUI>(panel, ("plantItems", items));
 
             var board = UiObj("Leaderboard", popup).transform;
             var scrollerGo = UiObj("LeaderboardScroller", board);
             ((RectTransform)scrollerGo.transform).sizeDelta = new Vector2(900f, 500f);
-            var scroller = Put<EnhancedScroller>(scrollerGo);
+            var scroller = Add<EnhancedScroller>(scrollerGo);
             var start = UiObj("LeaderboardMyStart", board);
             var mine = LeaderboardItemObj("LeaderboardMine", "LeaderboardMy", board);
             var positionText = (TMP_Text)Get(mine, "_positionText");
-            var lbPanel = Put<LeaderboardPanel>(go, ("_leaderboardItemPrefab", itemPrefab), ("_fakeLeaderboardItem", mine),
+            var lbPanel = Add<LeaderboardPanel>(go, ("_leaderboardItemPrefab", itemPrefab), ("_fakeLeaderboardItem", mine),
                 ("_scroller", scroller), ("_playerNames", Names));
-            var animation = Put<LeaderboardAnimation>(mine.gameObject, ("_positionText", positionText), ("_currentItem", mine),
-                ("_scaleUpTweener", Put<ABScaler>(mine.gameObject, ("_scaleA", Vector3.one), ("_scaleB", Vector3.one * 1.2f))),
-                ("_toEndPosTweener", Put<ABMover>(mine.gameObject, ("_pointA", start.transform))));
+            var animation = Add<LeaderboardAnimation>(mine.gameObject, ("_positionText", positionText), ("_currentItem", mine),
+                ("_scaleUpTweener", Add<ABScaler>(mine.gameObject, ("_scaleA", Vector3.one), ("_scaleB", Vector3.one * 1.2f))),
+                ("_toEndPosTweener", Add<ABMover>(mine.gameObject, ("_pointA", start.transform))));
             Set(lbPanel, "_fakeItemAnimation", animation);
 
-            var ui = Put<T>(go, ("_root", popup.gameObject), ("_collectBtn", UiButton("CollectButton", popup)), ("harvestPanelUI", harvestPanel),
+            var ui = Add<T>(go, ("_root", popup.gameObject), ("_collectBtn", UiButton("CollectButton", popup)), ("harvestPanelUI", harvestPanel),
                 ("_titleText", Label(name + "Title", popup, title)), ("titleUnderlayColor", new Color(0.2f, 0.2f, 0.2f, 1f)));
             Set(lbPanel, "_gameOverUI", ui);
         }
@@ -338,27 +338,11 @@ namespace Host.Scene
             ((RectTransform)go.transform).sizeDelta = new Vector2(900f, 100f);
             var t = go.transform;
             var score = Label(prefix + "Score", t);
-            return Put<LeaderboardItem>(go, ("_rt", (RectTransform)t), ("_cg", Put<CanvasGroup>(go)), ("_positionText", Label(prefix + "Rank", t)),
+            return Add<LeaderboardItem>(go, ("_rt", (RectTransform)t), ("_cg", Add<CanvasGroup>(go)), ("_positionText", Label(prefix + "Rank", t)),
                 ("_playerNameText", Label(prefix + "Name", t)), ("_scoreTextGO", score.gameObject), ("_scoreText", score), ("_gameObject", go));
         }
 
         // ----- helpers -----
-
-        /// <summary>
-        /// Add with the fields set; a value the field's type already accepts is assigned as it is (SceneBuilder.Set
-        /// would take a RectTransform given to a Transform field for a list, a Transform being enumerable).
-        /// </summary>
-        private static T Put<T>(GameObject go, params (string field, object value)[] fields) where T : Component
-        {
-            var c = Add<T>(go);
-            foreach (var (field, value) in fields)
-            {
-                var f = FindField(c.GetType(), field);
-                if (value == null || f.FieldType.IsInstanceOfType(value)) f.SetValue(c, value);
-                else Set(c, field, value);
-            }
-            return c;
-        }
 
         private GameObject UiPrefab(string name)
         {
@@ -370,7 +354,7 @@ namespace Host.Scene
         private static T Window<T>(string name, Transform parent) where T : WindowUI
         {
             var go = Full(UiObj(name, parent));
-            return Put<T>(go, ("rootView", go));
+            return Add<T>(go, ("rootView", go));
         }
 
         /// <summary>Stretches a UI object over its parent.</summary>
@@ -395,7 +379,7 @@ namespace Host.Scene
         private static Button UiButton(string name, Transform parent, UnityAction onClick = null, bool sfx = false)
         {
             var b = Btn(name, parent, onClick);
-            if (sfx) Put<ButtonClickSFX>(b.gameObject, ("_button", b));
+            if (sfx) Add<ButtonClickSFX>(b.gameObject, ("_button", b));
             return b;
         }
     }
