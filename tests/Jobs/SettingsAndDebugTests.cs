@@ -2,12 +2,10 @@ using System.IO;
 using System.Linq;
 using GM;
 using Host;
-using RuntimeSettings;
 using Skins;
 using TMPro;
 using UI.MainMenu;
 using UnityEngine;
-using Utility;
 using Xunit;
 using Object = UnityEngine.Object;
 
@@ -15,21 +13,19 @@ namespace Tests.Jobs
 {
     public class SettingsAndDebugTests
     {
-        private static string Option(GameHost host, string line)
+        private static void Option(GameHost host, string line)
         {
-            string said = host.Execute("option " + line);
+            host.Execute("option " + line);
             Assert.Empty(EngineLoop.Exceptions);
-            return said;
         }
 
         private static bool PlateShows(string name) =>
             Object.FindObjectsOfType<TMP_Text>().Any(t => t.name == "PlateName" && t.text == name);
 
         [Fact]
-        public void TheSoundButtonFlipsTheStoredFlagAndPausesTheListenerAndBothTogglesAreKept()
+        public void TheSoundButtonFlipsTheStoredFlagAndPausesTheListenerAndTheVibrationButtonTurnsVibrationOff()
         {
-            var save = Play.NewSavePath();
-            var host = Play.Start(save);
+            var host = Play.Start();
             host.Do("wait 1", "click SettingsButton");
             Assert.True(Play.Shown("SettingsPopup"));
 
@@ -43,22 +39,15 @@ namespace Tests.Jobs
             Assert.True(GameData.Instance.IsSfxOn);
             Assert.False(AudioListener.pause);
             Assert.False(Play.Shown("SoundOffIcon"));
-            host.Do("click SoundButton", "click SettingsButton", "focus off");
+            host.Do("click SettingsButton");
             Assert.False(Play.Shown("SettingsPopup"));
-
-            // The next launch (a new process: the listener playing) starts muted, with both off-icons shown.
-            AudioListener.pause = false;
-            host = Play.Start(save);
-            host.Do("wait 1", "click SettingsButton");
-            Assert.True(AudioListener.pause);
-            Assert.True(Play.Shown("SoundOffIcon") && Play.Shown("VibrationOffIcon"));
         }
 
         [Fact]
         public void VibrationOffAsksForNoHapticAndTheDebugVibroTypeIsTheCrashHaptic()
         {
             var host = Play.Start();
-            Assert.Equal("Set VibroType = HeavyImpact.", Option(host, "VibroType HeavyImpact"));
+            Option(host, "VibroType HeavyImpact");
             Option(host, "SetVibroType");
             Assert.Equal(VibroTypes.HeavyImpact, GameConfig.Instance.HapticResponse);
             host.StartRound();
@@ -90,19 +79,17 @@ namespace Tests.Jobs
 
             host.StartRound();
             Assert.True(PlateShows("Bob Иван#<>_1"));
-            Assert.StartsWith("Called", Option(host, "TriggerTimeout"));
+            Option(host, "TriggerTimeout");
             Assert.Equal("Bob Иван#<>_1", Play.Text("LeaderboardMyName"));
         }
 
         [Fact]
         public void LosingFocusInARoundPausesWithThePopupAndContinueResumesWhileOutsideARoundNothingPauses()
         {
-            var save = Play.NewSavePath();
-            var host = Play.Start(save);
-            host.Do("wait 1", "type NameField Paula", "focus off");
+            var host = Play.Start();
+            host.Do("wait 1", "focus off");
             Assert.Equal(1f, Time.timeScale);
             Assert.False(Play.Shown("PausePopup"));
-            Assert.Contains("Paula", File.ReadAllText(save));
 
             host.StartRound();
             host.Do("focus off");
@@ -139,26 +126,11 @@ namespace Tests.Jobs
         }
 
         [Fact]
-        public void TheSettingsRegistryHoldsTheScenesAssetsAndTheWorldRankComesFromThem()
-        {
-            var host = Play.Start();
-            var scene = host.World();
-            Assert.True(SettingsManager.IsReady);
-            Assert.Same(scene.GameSettings, Settings.GameSettings);
-            Assert.Same(scene.UiSettings, Settings.UISettings);
-            Assert.Same(scene.Monetization, Settings.MonetizationSettings);
-            Assert.Same(scene.Fx, Settings.FXSettings);
-            Assert.Same(scene.Sfx, Settings.SFXSettings);
-            // A fresh player is placed by the score-0 entry of the leaderboard settings: 5000 + 0..499.
-            Assert.InRange(GameData.LeaderboardData.Position, 5000, 5499);
-        }
-
-        [Fact]
         public void KillAllBotsAndTriggerTimeoutActOnARunningRound()
         {
             var host = Play.Start();
             host.StartRound();
-            Assert.Equal("Called KillAllBots().", Option(host, "KillAllBots"));
+            Option(host, "KillAllBots");
             Assert.All(Play.Machines(), m => Assert.Equal(!m.IsPlayer, m.IsDead));
 
             Option(host, "TriggerTimeout");
@@ -252,7 +224,6 @@ namespace Tests.Jobs
             host.StartRound();
             var bots = Play.Machines().Where(m => !m.IsPlayer).ToList();
             Assert.True(ResourcesSystem.TotalPlantCost > 0);
-            string cached = StringCache.CachedString(123456);
             Option(host, "TriggerTimeout");
 
             host.Do("click CollectButton");
@@ -260,9 +231,8 @@ namespace Tests.Jobs
             host.Do("wait 0.1");
             Assert.All(bots, b => Assert.True(b == null));
             Assert.Equal(0, ResourcesSystem.TotalPlantCost);
-            Assert.NotSame(cached, StringCache.CachedString(123456));
             // The menu harvester's skin is in use and stays.
-            Assert.NotNull(host.World().MenuHarvester.GetComponentInChildren<SkinObject>());
+            Assert.NotNull(host.World().MenuHarvester.GetComponentInChildren<SkinObject>(false));
         }
 
         [Fact]

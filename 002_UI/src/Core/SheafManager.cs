@@ -59,12 +59,13 @@ namespace Core
         /// </summary>
         public void GetNearestSheaf(List<Transform> buffer, Vector3 position, float maxDistance)
         {
-            // Collected sheaves went back to the pool: they are no longer targets.
-            _spawnedSheaf.RemoveAll(s => !s.IsCommissioned);
             if (_spawnedSheaf == null || _spawnedSheaf.Count <= 0)
             {
                 return;
             }
+
+            // Collected sheaves went back to the pool: they are no longer targets.
+            _spawnedSheaf.RemoveAll(s => !s.IsCommissioned);
 
             foreach (var sheaf in _spawnedSheaf)
             {

@@ -7,8 +7,6 @@ namespace UnityEngine
 
     public class Texture : Object
     {
-        public virtual int width { get; protected set; }
-        public virtual int height { get; protected set; }
     }
 
     public sealed class Texture2D : Texture
@@ -16,8 +14,6 @@ namespace UnityEngine
         public Texture2D(int width, int height, TextureFormat textureFormat, bool mipChain)
         {
             if (width < 0 || height < 0) throw new ArgumentException("Texture dimensions must not be negative.");
-            this.width = width;
-            this.height = height;
         }
 
         /// <summary>There is no screen to copy from: the texture stays blank.</summary>

@@ -25,8 +25,8 @@ namespace UI.InGame
         #endregion
 
         /// <summary>
-        /// Returns 0 when the list is empty, so with no alert seconds set, an alert fires only when
-        /// timeLeft reaches 0.
+        /// Returns 0 when the list is empty or every threshold has passed; UpdateTime checks the
+        /// index first, so then no alert fires.
         /// </summary>
         protected float NextThreshold =>
             NextThresholdIndex >= 0 && NextThresholdIndex < m_LastSeconds.Count ? m_LastSeconds[NextThresholdIndex] : 0;
