@@ -59,6 +59,13 @@ namespace Tests.Jobs
             Assert.Empty(EngineLoop.Exceptions);
         }
 
+        /// <summary>Runs a debug option as the host's `option` command does; a test checks its effect on the game.</summary>
+        public static void Option(this GameHost host, string line)
+        {
+            host.Execute("option " + line);
+            Assert.Empty(EngineLoop.Exceptions);
+        }
+
         public static MainScene World(this GameHost host) => (MainScene)host.Scene;
 
         /// <summary>Play from the menu into the running round.</summary>

@@ -17,8 +17,6 @@ namespace Tests.Jobs
             host.Do("wait 2", "click CollectButton", "wait 4");
         }
 
-        private static void Option(Host.GameHost host, string name) => host.Execute("option " + name);
-
         [Fact]
         public void ARoundsPlantsMeetingTheNextLevelsNeedsUnlockItWithItsSkinGroupAndBoostElseTheCountsRise()
         {
@@ -55,7 +53,7 @@ namespace Tests.Jobs
             var save = Play.NewSavePath();
             var host = Play.Start(save);
             var corn = host.World().Plants[1];
-            Option(host, "UnlockNextLevel");
+            host.Option("UnlockNextLevel");
             host.Do("wait 3", "type NameField Ann", "click SettingsButton", "click SoundButton", "click VibrationButton");
             GameData.Instance.AddHarvestedPlant(corn, 1);
             GameData.SetBestPercentLevel("level2", 37f);
@@ -169,7 +167,7 @@ namespace Tests.Jobs
             var levels = host.World().Levels;
             GameData.data.LastOpenLevelId = "level2";
 
-            Option(host, "LevelUnlockDebug");
+            host.Option("LevelUnlockDebug");
             host.Do("wait 4");
             Assert.Equal("level3", GameData.LastOpenLevel);
             Assert.True(GameData.IsSkinUnlocked("ruby"));

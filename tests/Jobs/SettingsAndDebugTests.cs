@@ -13,12 +13,6 @@ namespace Tests.Jobs
 {
     public class SettingsAndDebugTests
     {
-        private static void Option(GameHost host, string line)
-        {
-            host.Execute("option " + line);
-            Assert.Empty(EngineLoop.Exceptions);
-        }
-
         private static bool PlateShows(string name) =>
             Object.FindObjectsOfType<TMP_Text>().Any(t => t.name == "PlateName" && t.text == name);
 
@@ -47,8 +41,8 @@ namespace Tests.Jobs
         public void VibrationOffAsksForNoHapticAndTheDebugVibroTypeIsTheCrashHaptic()
         {
             var host = Play.Start();
-            Option(host, "VibroType HeavyImpact");
-            Option(host, "SetVibroType");
+            host.Option("VibroType HeavyImpact");
+            host.Option("SetVibroType");
             Assert.Equal(VibroTypes.HeavyImpact, GameConfig.Instance.HapticResponse);
             host.StartRound();
             GameManager.Instance.Player.CheatDeath();
@@ -79,7 +73,7 @@ namespace Tests.Jobs
 
             host.StartRound();
             Assert.True(PlateShows("Bob Иван#<>_1"));
-            Option(host, "TriggerTimeout");
+            host.Option("TriggerTimeout");
             Assert.Equal("Bob Иван#<>_1", Play.Text("LeaderboardMyName"));
         }
 
@@ -108,7 +102,7 @@ namespace Tests.Jobs
             host.Do("pause on", "pause off");
             Assert.Equal(0f, Time.timeScale);
             host.Do("click ContinueButton");
-            Option(host, "TriggerTimeout");
+            host.Option("TriggerTimeout");
             host.Do("focus off", "pause on");
             Assert.Equal(1f, Time.timeScale);
             Assert.False(Play.Shown("PausePopup"));
@@ -130,10 +124,10 @@ namespace Tests.Jobs
         {
             var host = Play.Start();
             host.StartRound();
-            Option(host, "KillAllBots");
+            host.Option("KillAllBots");
             Assert.All(Play.Machines(), m => Assert.Equal(!m.IsPlayer, m.IsDead));
 
-            Option(host, "TriggerTimeout");
+            host.Option("TriggerTimeout");
             Assert.Equal("GameOver", GameHost.StateName());
             Assert.True(Play.Shown("TimeoutPopup"));
         }
@@ -143,15 +137,15 @@ namespace Tests.Jobs
         {
             var host = Play.Start();
             host.Do("wait 1");
-            Option(host, "TriggerTimeout");
-            Option(host, "KillAllBots");
+            host.Option("TriggerTimeout");
+            host.Option("KillAllBots");
             host.StartRound();
             Assert.Equal("GamePlay", GameHost.StateName());
             Assert.True(GameManager.Instance.RoundTime > 55f);
             Assert.DoesNotContain(Play.Machines(), m => m.IsDead);
 
-            Option(host, "UnlockNextLevel");
-            Option(host, "LevelUnlockDebug");
+            host.Option("UnlockNextLevel");
+            host.Option("LevelUnlockDebug");
             Assert.Equal(1, host.World().Levels.GetLevelNumber(GameData.LastOpenLevel));
         }
 
@@ -160,11 +154,11 @@ namespace Tests.Jobs
         {
             var host = Play.Start();
             host.Do("wait 1");
-            Option(host, "UnlockNextLevel");
+            host.Option("UnlockNextLevel");
             Assert.Equal("level2", GameData.LastOpenLevel);
             Assert.Equal(2, Object.FindObjectOfType<MainMenuLevels>().SelectedLevel);
             host.Do("wait 1");
-            Option(host, "LevelUnlockDebug");
+            host.Option("LevelUnlockDebug");
             host.Do("wait 4");
             Assert.Equal("level3", GameData.LastOpenLevel);
             Assert.Equal(3, Object.FindObjectOfType<MainMenuLevels>().SelectedLevel);
@@ -175,22 +169,22 @@ namespace Tests.Jobs
         {
             var host = Play.Start();
             int rank = GameData.LeaderboardData.Position;
-            Option(host, "DecreaseLeaderboardPositionByFifty");
+            host.Option("DecreaseLeaderboardPositionByFifty");
             Assert.Equal(rank - 50, GameData.LeaderboardData.Position);
-            Option(host, "DecreaseLeaderboardPositionByTenThousand");
+            host.Option("DecreaseLeaderboardPositionByTenThousand");
             Assert.Equal(1, GameData.LeaderboardData.Position);
             var data = GameData.LeaderboardData;
             data.Position = 30;
             GameData.LeaderboardData = data;
-            Option(host, "ForceLeaderboardToFirst");
+            host.Option("ForceLeaderboardToFirst");
             Assert.Equal(1, GameData.LeaderboardData.Position);
 
-            Option(host, "TimeScale 2");
-            Option(host, "SetTimeScale");
+            host.Option("TimeScale 2");
+            host.Option("SetTimeScale");
             float before = Time.time;
             host.Do("wait 1");
             Assert.Equal(2f, Time.time - before, 2);
-            Option(host, "ResetTimeScale");
+            host.Option("ResetTimeScale");
             Assert.Equal(1f, Time.timeScale);
         }
 
@@ -201,7 +195,7 @@ namespace Tests.Jobs
             var host = Play.Start(seed: 3);
             QualitySettings.SetQualityLevel(2, true);
             host.StartRound();
-            Option(host, "KillAllBots");
+            host.Option("KillAllBots");
             // One sample a second, averaged over 20 s against the limit of 15 fps: a slow 16 fps keeps the quality.
             host.Do("fps 16", "wait 21");
             Assert.Equal(2, QualitySettings.GetQualityLevel());
@@ -210,7 +204,7 @@ namespace Tests.Jobs
             Assert.Equal(0, QualitySettings.GetQualityLevel());
             Assert.Contains("quality 0", host.Describe());
 
-            Option(host, "TriggerTimeout");
+            host.Option("TriggerTimeout");
             Assert.Equal(1, QualitySettings.GetQualityLevel());
             host.Do("click CollectButton", "wait 3");
             host.StartRound();
@@ -224,7 +218,7 @@ namespace Tests.Jobs
             host.StartRound();
             var bots = Play.Machines().Where(m => !m.IsPlayer).ToList();
             Assert.True(ResourcesSystem.TotalPlantCost > 0);
-            Option(host, "TriggerTimeout");
+            host.Option("TriggerTimeout");
 
             host.Do("click CollectButton");
             Assert.All(bots, b => Assert.False(b == null));

@@ -79,7 +79,7 @@ namespace Tests.Jobs
 
             host.StartRound();
             host.Do("touch 540 1200", "move 800 1200", "wait 8", "release");
-            host.Execute("option TriggerTimeout");
+            host.Option("TriggerTimeout");
             host.Do("wait 8");
             int after = GameData.LeaderboardData.Position;
             Assert.True(after < before, $"{before} -> {after}");
