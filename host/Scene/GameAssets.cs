@@ -45,7 +45,8 @@ namespace Host.Scene
                 Skin("golden_sand", new Color(0.9f, 0.85f, 0.55f), hasWheels: false));
             var ruby = Group("ruby", "skinRuby", null,
                 Skin("ruby_deep", new Color(0.6f, 0.05f, 0.15f)),
-                Skin("ruby_rose", new Color(0.9f, 0.3f, 0.45f)));
+                Skin("ruby_rose", new Color(0.9f, 0.3f, 0.45f)),
+                Skin("ruby_garnet", new Color(0.45f, 0.05f, 0.1f)));
             SkinGroups = Asset<SkinGroupList>("skinGroupLst_main", ("_skinGroups", new[] { classic, golden, ruby }), ("_defaultSkinGroup", classic));
 
             Levels = Asset<LevelsSettings>("LevelsSettings", ("levels", new[]

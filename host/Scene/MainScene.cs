@@ -51,6 +51,7 @@ namespace Host.Scene
 
         public override void Build()
         {
+            QualitySettings.SetQualityLevel(1, true); // the project's level (shadows); 0 is the game's low-quality fallback
             if (AiTest)
             {
                 BuildAiTest();

@@ -7,6 +7,7 @@ using GM;
 using HarvestResources;
 using Harvesters;
 using Host;
+using Skins;
 using UI;
 using UI.InGame;
 using UI.MainMenu;
@@ -39,6 +40,19 @@ namespace Tests.Jobs
             Assert.Equal(1 + host.World().Levels.Levels[0].botsCount, machines.Count(m => m.IsRunning));
             Assert.Contains(Player, machines);
             Assert.True(CropsLeft() > 100);
+
+            // On a save that wears the third group, a bot draws that group's last skin; the round starts cleanly.
+            var save = Play.NewSavePath();
+            host = Play.Start(save);
+            GameData.data.LastOpenLevelId = "level2";
+            host.Option("LevelUnlockDebug");
+            host.Do("wait 4", "focus off");
+            host = Play.Start(save, seed: 4);
+            Assert.Equal("ruby", SkinSystem.CurrentSkinGroup.Id);
+            host.StartRound();
+            var bots = Play.Machines().Where(m => !m.IsPlayer && m.IsRunning).ToList();
+            Assert.Equal(2, bots.Count);
+            Assert.Contains(bots, b => b.Color.Equals(host.World().SkinGroups.GetGroupById("ruby").GetSkinAt(2).Color));
         }
 
         [Fact]

@@ -193,12 +193,12 @@ namespace Tests.Jobs
         {
             // A seed on which the player, left alone, outlives both averaging windows.
             var host = Play.Start(seed: 3);
-            QualitySettings.SetQualityLevel(2, true);
+            Assert.Contains("quality 1", host.Describe());
             host.StartRound();
             host.Option("KillAllBots");
             // One sample a second, averaged over 20 s against the limit of 15 fps: a slow 16 fps keeps the quality.
             host.Do("fps 16", "wait 21");
-            Assert.Equal(2, QualitySettings.GetQualityLevel());
+            Assert.Equal(1, QualitySettings.GetQualityLevel());
             Assert.StartsWith("frames per second must be above 0", host.Execute("fps 0"));
             host.Do("fps 5", "wait 21");
             Assert.Equal(0, QualitySettings.GetQualityLevel());
