@@ -71,7 +71,7 @@ public class BoundsManager : MonoBehaviour
             }
         }
 
-        if (!_outerWalls.CheckPointInBounds(pos, radius, out _fixedPosition))
+        if (_outerWalls != null && !_outerWalls.CheckPointInBounds(pos, radius, out _fixedPosition))
         {
             outOfBounds = true;
             pos = _fixedPosition;
@@ -85,8 +85,11 @@ public class BoundsManager : MonoBehaviour
 
     public Bounds GetOuterWalls()
     {
-        // Empty Bounds when the outer zone has no borders yet.
-        if (_outerWalls.Bounds.Borders is null)
+        if (!m_HasBounds)
+            RecalculateBounds();
+
+        // Empty Bounds when there is no outer zone or it has no borders.
+        if (_outerWalls?.Bounds.Borders is null)
             return new Bounds();
 
         return _outerWalls.Bounds.Borders.Value;
@@ -109,7 +112,7 @@ public class BoundsManager : MonoBehaviour
         walls.LeftWall = null;
         walls.RightWall = null;
 
-        _outerWalls.GetCloseWalls(ref walls, position, radius);
+        _outerWalls?.GetCloseWalls(ref walls, position, radius);
 
         for (int i = 0; i < _innerWalls.Count; i++)
         {
@@ -120,7 +123,7 @@ public class BoundsManager : MonoBehaviour
     public void RecalculateBounds()
     {
         // Set first so callers do not recalculate again; if no zone is marked outer, _outerWalls
-        // is null.
+        // is null and only the inner zones restrict.
         m_HasBounds = true;
         
         m_BoundZones.ForEach(x => x.CalculateBounds());
@@ -173,7 +176,7 @@ public class BoundsManager : MonoBehaviour
             if (LeftBound.HasValue)
                 AllBounds.Add(LeftBound.Value);
 
-            // Extents come from the x and y of the side boxes only; z is not included.
+            // Extents come from the x, y and z of the side boxes.
             Vector3 minNodeBound = Vector3.positiveInfinity;
             Vector3 maxNodeBound = Vector3.negativeInfinity;
 
@@ -187,12 +190,16 @@ public class BoundsManager : MonoBehaviour
                     maxNodeBound.x = bounds.max.x;
                 if (bounds.max.y > maxNodeBound.y)
                     maxNodeBound.y = bounds.max.y;
+                if (bounds.min.z < minNodeBound.z)
+                    minNodeBound.z = bounds.min.z;
+                if (bounds.max.z > maxNodeBound.z)
+                    maxNodeBound.z = bounds.max.z;
             }
 
             var size = maxNodeBound - minNodeBound;
-            // Centred at half the size, not at the midpoint of min and max; e.g. min x 2 and max x
-            // 10 give size 8 and centre 4.
-            Borders = new Bounds(size / 2f, size);
+            // Centred at the midpoint of min and max; e.g. min x 2 and max x 10 give size 8 and
+            // centre 6.
+            Borders = new Bounds((minNodeBound + maxNodeBound) / 2f, size);
         }
 
         /// <summary>

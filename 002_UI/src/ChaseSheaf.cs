@@ -46,7 +46,8 @@ public class ChaseSheaf : Action
 			var target = SelectedSheaf.Value;
 			if (target == null) return TaskStatus.Running;
 			
-			if (TargetActive)
+			// A target reached within the minimum chase distance is no longer chased.
+			if (TargetActive && Vector3.Distance(m_Harvester.Position, target.position) > MinChaseDistance.Value)
 			{
 				// The course is an absolute heading: the current direction plus the signed angle
 				// to the target around world up. For example, 90 plus an offset of 30 gives 120.
@@ -56,7 +57,8 @@ public class ChaseSheaf : Action
 				return TaskStatus.Running;
 			}
 
-			// A target no longer active was collected (back in the pool): it is dropped.
+			// A target reached, or no longer active because it was collected (back in the pool), is
+			// dropped.
 			if (!TargetActive || Vector3.Distance(m_Harvester.Position, target.position) <= MinChaseDistance.Value || m_TargetGathered)
 			{
 				SelectedSheaf.Value = null;

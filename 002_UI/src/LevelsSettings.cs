@@ -59,10 +59,9 @@ public class LevelsSettings : ScriptableObject
 
         newVal++;
 
-        // Caps at LevelsCount - 1; with 5 levels, level 4 returns level 4 again rather than level
-        // 5.
-        if (newVal >= LevelsCount)
-            newVal = LevelsCount - 1;
+        // Caps at LevelsCount; with 5 levels, level 4 returns level 5 and level 5 returns itself.
+        if (newVal > LevelsCount)
+            newVal = LevelsCount;
 
         _numberLevelLookup.TryGetValue(newVal, out var result);
 

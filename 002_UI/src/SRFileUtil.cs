@@ -21,6 +21,8 @@ public static class SRFileUtil
     {
         // Sign prefix for negative values
         var prefix = i < 0 ? "-" : "";
+        // The rest works on the size itself; the prefix carries the sign.
+        if (i < 0) i = -i;
         // Determine the suffix and readable value
         string suffix;
         double readable;
@@ -58,7 +60,6 @@ public static class SRFileUtil
         }
         else
         {
-            // Every negative input takes this branch, because all thresholds above are positive.
             return i.ToString(prefix + "0 B"); // Byte
         }
         // Divide by 1024 to get fractional value

@@ -215,6 +215,17 @@ namespace Tests.Jobs
             Assert.False(Play.Shown("ReviveScreen"));
             player.Revive();
             Assert.True(player.IsDead);
+
+            // Revived while its wreck still shrinks: the wreck's parts are back at rest and stay so.
+            host = Play.Start();
+            host.StartRound();
+            player = host.World().Player;
+            var wreck = (HarvesterExplosion)SceneBuilder.Get(player, "m_ExplosionModel");
+            var parts = ((List<Rigidbody>)SceneBuilder.Get(wreck, "m_PartList")).Select(p => p.transform).ToList();
+            var rest = parts.Select(p => p.localScale).ToList();
+            player.CheatDeath();
+            host.Do("wait 2", "click ReviveButton", "wait 1");
+            Assert.Equal(rest, parts.Select(p => p.localScale));
         }
 
         [Fact]
@@ -267,6 +278,12 @@ namespace Tests.Jobs
             var bot = Assert.Single(Object.FindObjectsOfType<HarvesterMachine>(), h => h.IsRunning);
             Assert.Equal(host.World().SkinGroups.DefaultSkinGroup.GetSkinAt(0).Color, bot.Color);
             Assert.Contains(SpawnPoint(bot), IngameManager.Instance.PlayField.HarvesterSpawnDots);
+
+            // Loading the level again takes the field's outer walls, and sheaves dropped at random land on the field.
+            var debug = Object.FindObjectsOfType<AIDebugManager>().Single();
+            debug.LoadLevel(1);
+            debug.SpawnSheaf(host.World().Plants[0], 5);
+            Assert.All(Sheaves().Except(sheaves), s => Assert.True(Mathf.Abs(s.Position.x) < 70f && Mathf.Abs(s.Position.z) < 70f, $"{s.Position}"));
         }
     }
 }

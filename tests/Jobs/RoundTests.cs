@@ -7,6 +7,7 @@ using GM;
 using HarvestResources;
 using Harvesters;
 using Host;
+using Host.Scene;
 using Skins;
 using UI;
 using UI.InGame;
@@ -53,6 +54,17 @@ namespace Tests.Jobs
             var bots = Play.Machines().Where(m => !m.IsPlayer && m.IsRunning).ToList();
             Assert.Equal(2, bots.Count);
             Assert.Contains(bots, b => b.Color.Equals(host.World().SkinGroups.GetGroupById("ruby").GetSkinAt(2).Color));
+
+            // Groups of different sizes: each bot still gets a skin of its group, when a smaller group is drawn after
+            // a larger one (seed 19) and when the bots outnumber the skins to spare (seed 3).
+            foreach (var seed in new[] { 19, 3 })
+            {
+                host = Play.Start(seed: seed);
+                foreach (var id in new[] { "golden", "ruby" })
+                    ((List<SkinData>)SceneBuilder.Get(host.World().SkinGroups.GetGroupById(id), "_skins")).RemoveAt(2);
+                host.StartRound();
+                Assert.Equal(2, Play.Machines().Count(m => !m.IsPlayer && m.IsRunning));
+            }
         }
 
         [Fact]
@@ -60,14 +72,17 @@ namespace Tests.Jobs
         {
             var host = Play.Start();
             host.StartRound();
-            float before = Player.CurrentDirection;
+            // The camera follows from behind (-z), so the screen's right is the world's +x.
+            var camera = host.World().MainCamera.transform;
+            Assert.True(camera.position.z < Player.Position.z, $"camera at {camera.position}");
+            Assert.True(Vector3.Angle(camera.right, Vector3.right) < 1f);
+            float before = Vector3.Angle(Player.Forward, Vector3.right);
             host.Do("touch 540 1200", "move 900 1200", "wait 0.5", "release");
-            float right = Mathf.DeltaAngle(before, Player.CurrentDirection);
-            Assert.True(right > 5f, $"turned {right}");
+            Assert.True(Vector3.Angle(Player.Forward, Vector3.right) < before - 5f, $"heading {Player.CurrentDirection}");
 
-            before = Player.CurrentDirection;
+            before = Vector3.Angle(Player.Forward, -Vector3.right);
             host.Do("touch 540 1200", "move 180 1200", "wait 0.5", "release");
-            Assert.True(Mathf.DeltaAngle(before, Player.CurrentDirection) < -5f);
+            Assert.True(Vector3.Angle(Player.Forward, -Vector3.right) < before - 5f);
         }
 
         [Fact]

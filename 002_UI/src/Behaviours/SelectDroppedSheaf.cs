@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using BehaviorDesigner.Runtime;
 using BehaviorDesigner.Runtime.Tasks;
 using HarvestIO.AILogic;
@@ -17,6 +18,7 @@ namespace Behaviours
 
 		private Harvesters.HarvesterMachine _harvester;
 		private Transform _selectedSheaf;
+		private readonly List<Transform> _buffer = new List<Transform>();
 		public override float GetPriority() => Priority;
 
 		public override void OnStart()
@@ -26,7 +28,18 @@ namespace Behaviours
 			m_SharedGO.Value.TryGetComponent( out _harvester );
 			
 			if( Core.SheafManager.Instance != null )
+			{
+				// The nearest dropped sheaf, or none when there is no sheaf on the field.
 				_selectedSheaf = null;
+				_buffer.Clear();
+				Core.SheafManager.Instance.GetNearestSheaf( _buffer, _harvester.Position, float.MaxValue );
+				foreach( var sheaf in _buffer )
+				{
+					if( _selectedSheaf == null || Vector3.Distance( sheaf.position, _harvester.Position ) <
+						Vector3.Distance( _selectedSheaf.position, _harvester.Position ) )
+						_selectedSheaf = sheaf;
+				}
+			}
 		}
 
 		public override TaskStatus OnUpdate()

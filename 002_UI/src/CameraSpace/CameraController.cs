@@ -123,7 +123,7 @@ namespace CameraSpace
 		/// </summary>
 		public void OnSystemLateUpdate( float dt )
 		{
-			_transform.position = trackedObject.position + trackedObject.up * _height -
+			_transform.position = trackedObject.position + trackedObject.up * _height +
 				behindDirectionVector * _distance;
 
 			_transform.LookAt( trackedObject );

@@ -111,7 +111,7 @@ namespace Core
                 SetBodyEnabled(part, true);
                 // Force is multiplied by mass so heavy and light parts get a similar velocity
                 // change.
-                part.AddExplosionForce(force: m_ExplosionForce * part.mass,
+                part.AddExplosionForce(explosionForce: m_ExplosionForce * part.mass,
                     m_Epicenter.position, m_ExplosionRaduis);
                 // Random torque on each axis in the range 0 to 1, scaled by mass, so pieces tumble
                 // differently on each blast.
@@ -142,7 +142,9 @@ namespace Core
 
         public void Restore()
         {
-            // Clears the flag so Explode can run again.
+            // Stops a shrink still running, so it neither scales the restored parts nor hides the
+            // root later; clears the flag so Explode can run again.
+            _scaleDownSeq?.Kill();
             _exploding = false;
 
             foreach (var part in m_PartList)

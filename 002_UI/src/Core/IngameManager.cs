@@ -74,7 +74,7 @@ namespace Core
                         UIManager.HideLoadingScreen();
                         break;
                 }
-            });
+            }).AddTo(this);
         }
 
         public void SetLevelResult(float earnedScore, Dictionary<PlantData, int> earnedPlants)

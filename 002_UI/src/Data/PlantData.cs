@@ -69,10 +69,10 @@ namespace Data
                                 for (int i = 0; i < _plantPrefabs.Count; i++)
                                 {
                                         // Example: chances 70 and 30 give cumulative 70 then 100;
-                                        // a roll of 70 picks the first prefab, 71 the second.
+                                        // a roll of 69 picks the first prefab, 70 the second.
                                         chance += _plantPrefabs[i].chance;
 
-                                        if (count <= chance)
+                                        if (count < chance)
                                                 return _plantPrefabs[i].plantPrefab;
                                 }
                         }

@@ -52,7 +52,8 @@ namespace GM
 		private void UpdateLeaderboard()
 		{
 			_buffer.Clear();
-			// Throws if PlayersAvailable has not fired yet, since _players is then null.
+			// Nothing to rank before PlayersAvailable has fired.
+			if (_players == null) return;
 			_buffer.AddRange(_players);
 			
 			_buffer.Sort(_byHarvestedAmount);

@@ -31,9 +31,8 @@ namespace Skins
 
         /// <summary>
         /// Picks a random group and then a skin index not used since the last reset. The current
-        /// player index is excluded, but the buffer is built from the group chosen on the first
-        /// call, so later groups of different size can be indexed out of range, and once all
-        /// indices are used the buffer is empty and this throws.
+        /// player index is excluded. The buffer is built from the group just picked, so every
+        /// index is in its range; once all of them are used, the history starts over.
         /// </summary>
         public static SkinData GetRandomSkinNoRepeat
         {
@@ -41,8 +40,11 @@ namespace Skins
             {
                 SkinGroup skinGroup = _lookup.PickRandom;
 
-                if (SkinIndexBuffer.Count == 0)
+                SkinIndexBuffer.Clear();
+                for (int pass = 0; pass < 2 && SkinIndexBuffer.Count == 0; pass++)
                 {
+                    if (pass > 0)
+                        UsedIndexes.Clear();
                     UsedIndexes.Add(_skinIndex);
                     int totalCount = skinGroup.TotalCount;
                     for (int i = 0; i < totalCount; i++)

@@ -43,10 +43,12 @@ namespace UI
         }
 
         /// <summary>
-        /// Runs every frame while the component is enabled, whether or not the screen is shown.
+        /// Counts down only while the screen is shown.
         /// </summary>
         private void Update()
         {
+            if (!IsActive) return;
+
             _timerCounter -= Time.deltaTime;
 
             // The fill goes from 1 down to 0 over reviveTime.

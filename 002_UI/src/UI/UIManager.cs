@@ -170,7 +170,7 @@ namespace UI
                 if (Instance.TopScreen != null)
                 {
                     Instance.TopScreen.Hide();
-                    Instance._screenStack.Remove(Instance.TopScreen);
+                    Instance._screenStack.RemoveAt(Instance._screenStack.Count - 1);
                 }
 
                 if (Instance.TopScreen != null)

@@ -86,12 +86,15 @@ namespace Visibility
                 _cullingGroup.SetBoundingSpheres(Spheres);
                 _cullingGroup.SetBoundingSphereCount(_maxIndex);
 
-                // At this point index equals Spheres.Length, so the write to Spheres[index] below
-                // goes past the array.
+                // At this point index equals Spheres.Length: the item gets no sphere and the count
+                // goes back to the array's length.
                 if (_maxIndex > Spheres.Length)
                 {
                     Debug.LogError("VisibilitySystem:: Too many spheres, increase the array size");
                     item.VisibilityIndex = -1;
+                    _maxIndex = Spheres.Length;
+                    _cullingGroup.SetBoundingSphereCount(_maxIndex);
+                    return;
                 }
             }
 

@@ -35,7 +35,7 @@ namespace UnityEngine
         /// <summary>Pushes the body away from 'explosionPosition' (lowered by upwardsModifier, which lifts the push),
         /// fading linearly to nothing at 'explosionRadius'; bodies farther away are untouched. Applied as a force
         /// over one fixed step.</summary>
-        public void AddExplosionForce(float force, Vector3 explosionPosition, float explosionRadius, float upwardsModifier = 0f)
+        public void AddExplosionForce(float explosionForce, Vector3 explosionPosition, float explosionRadius, float upwardsModifier = 0f)
         {
             if (m_IsKinematic) return;
             Vector3 position = transform.position;
@@ -50,7 +50,7 @@ namespace UnityEngine
             from.y -= upwardsModifier;
             Vector3 away = position - from;
             away = away.sqrMagnitude > 1e-10f ? away.normalized : Vector3.up;
-            m_Velocity += VelocityChange(away * (force * falloff), ForceMode.Force);
+            m_Velocity += VelocityChange(away * (explosionForce * falloff), ForceMode.Force);
         }
 
         /// <summary>Spins the body; the body's mass stands in for its inertia.</summary>

@@ -160,6 +160,10 @@ namespace UI.InGame
             {
                 Instance.RemovePlayer(player);
             }
+            else
+            {
+                RegisteredPlayers.Remove(player);
+            }
         }
 
         public static void Clear()
@@ -219,6 +223,7 @@ namespace UI.InGame
             {
                 return;
             }
+            _nonRunningBuffer.Remove(player);
             int id = player.PlayerIndex; 
             if (_activePlayers.ContainsKey(id))
             {

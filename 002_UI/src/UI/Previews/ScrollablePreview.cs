@@ -131,8 +131,8 @@ namespace UI.Previews
 
             if (IgnoreTimeScale)
             {
-                // Uses the scaled frame delta, replacing the value passed in by the update system.
-                deltaTime = Time.deltaTime;
+                // Uses the unscaled frame delta, replacing the value passed in by the update system.
+                deltaTime = Time.unscaledDeltaTime;
             }
 
             if (MoveToSpecificNode)

@@ -306,7 +306,7 @@ namespace UI.Skins
         }
 
         /// <summary>
-        /// _currentGroup must be non-null here or IsUnlocked throws.
+        /// A cell with no skin group leaves _currentGroup null, and then select stays off.
         /// </summary>
         private void UpdateSelectBtnState()
         {
@@ -314,7 +314,7 @@ namespace UI.Skins
 
             // The order matters: the applied state is set last so it can override an unlocked,
             // interactable button.
-            ToggleSelect(_currentGroup.IsUnlocked);
+            ToggleSelect(_currentGroup != null && _currentGroup.IsUnlocked);
             ToggleAppliedState(isSameGroup);
         }
 
