@@ -48,8 +48,8 @@ namespace Referencing
             }
             else
             {
-                // The per-object table is created on the first request and kept afterwards.
-                // ClearComponentBinding empties it but never removes the object key.
+                // The per-object table is created on the first request and kept until
+                // ClearComponentBinding removes it with the object key.
                 componentLookup = new Dictionary<Type, object>();
                 GameObjectComponentLookup.Add(target, componentLookup);
             }
@@ -113,12 +113,13 @@ namespace Referencing
         /// This tries the object's own cached component first and only then the cached parent
         /// search. A null result from GetRef is cached, so the parent search runs on every call
         /// while the object lacks T. That parent search is itself cached after its first run.
+        /// A missing or destroyed engine object counts as null, as Unity compares it.
         /// </summary>
         public static T GetRootParentRef<T>(this GameObject target)
             where T : class
         {
             var component = target.GetRef<T>();
-            return component ?? target.GetParentRef<T>();
+            return IsNull(component) ? target.GetParentRef<T>() : component;
         }
 
         /// <summary>
@@ -129,7 +130,7 @@ namespace Referencing
             where T : class
         {
             var component = target.GetRef<T>();
-            return component ?? target.GetParentRef<T>();
+            return IsNull(component) ? target.GetParentRef<T>() : component;
         }
 
         public static T GetRef<T>(this Transform target)
@@ -197,14 +198,14 @@ namespace Referencing
             where T : class
         {
             var component = target.GetRef<T>();
-            return component ?? target.GetParentRef<T>();
+            return IsNull(component) ? target.GetParentRef<T>() : component;
         }
 
         public static T GetPhysRef<T>(this Transform target)
             where T : class
         {
             var component = target.GetRef<T>();
-            return component ?? target.GetParentRef<T>();
+            return IsNull(component) ? target.GetParentRef<T>() : component;
         }
 
         /// <summary>
@@ -272,7 +273,7 @@ namespace Referencing
             where T : class
         {
             var component = target.GetRef<T>();
-            return component ?? target.GetParentRef<T>();
+            return IsNull(component) ? target.GetParentRef<T>() : component;
         }
 
         /// <summary>
@@ -284,7 +285,7 @@ namespace Referencing
         {
             var collider = target.collider;
             var component = collider.GetRef<T>();
-            return component ?? collider.GetParentRef<T>();
+            return IsNull(component) ? collider.GetParentRef<T>() : component;
         }
 
         /// <summary>
@@ -335,7 +336,7 @@ namespace Referencing
             where T : class
         {
             var component = target.GetRef<T>();
-            return component ?? target.GetParentRef<T>();
+            return IsNull(component) ? target.GetParentRef<T>() : component;
         }
 
         /// <summary>
@@ -365,21 +366,24 @@ namespace Referencing
         /// <param name="gameObject"></param>
         public static void ClearComponentBinding(this GameObject gameObject)
         {
-            // Only the per-type results are emptied; the object stays as a key with an empty
-            // table. The Transform and Collider caches for the same object are not touched.
+            // The per-type results are emptied and the object key removed, so a destroyed object is
+            // not kept. The Transform and Collider caches for the same object are not touched.
             if (GameObjectComponentLookup.TryGetValue(gameObject, out var componentLookup))
             {
                 componentLookup.Clear();
+                GameObjectComponentLookup.Remove(gameObject);
             }
 
             if (GameObjectParentComponentLookup.TryGetValue(gameObject, out componentLookup))
             {
                 componentLookup.Clear();
+                GameObjectParentComponentLookup.Remove(gameObject);
             }
 
             if (GameObjectChildComponentLookup.TryGetValue(gameObject, out componentLookup))
             {
                 componentLookup.Clear();
+                GameObjectChildComponentLookup.Remove(gameObject);
             }
         }
 
@@ -389,21 +393,24 @@ namespace Referencing
         /// <param name="transform"></param>
         public static void ClearComponentBinding(this Transform transform)
         {
-            // This clears only the caches keyed by this Transform instance. The caches keyed by
-            // its GameObject and its colliders are left as they are.
+            // This clears and removes only the caches keyed by this Transform instance. The caches
+            // keyed by its GameObject and its colliders are left as they are.
             if (TransformComponentLookup.TryGetValue(transform, out var componentLookup))
             {
                 componentLookup.Clear();
+                TransformComponentLookup.Remove(transform);
             }
 
             if (TransformChildComponentLookup.TryGetValue(transform, out componentLookup))
             {
                 componentLookup.Clear();
+                TransformChildComponentLookup.Remove(transform);
             }
 
             if (TransformParentComponentLookup.TryGetValue(transform, out componentLookup))
             {
                 componentLookup.Clear();
+                TransformParentComponentLookup.Remove(transform);
             }
         }
 
@@ -417,18 +424,27 @@ namespace Referencing
             if (ColliderComponentLookup.TryGetValue(collider, out var componentLookup))
             {
                 componentLookup.Clear();
+                ColliderComponentLookup.Remove(collider);
             }
 
             if (ColliderChildComponentLookup.TryGetValue(collider, out componentLookup))
             {
                 componentLookup.Clear();
+                ColliderChildComponentLookup.Remove(collider);
             }
 
             if (ColliderParentComponentLookup.TryGetValue(collider, out componentLookup))
             {
                 componentLookup.Clear();
+                ColliderParentComponentLookup.Remove(collider);
             }
         }
+
+        /// <summary>
+        /// Unity's null: a destroyed or missing engine object is a live reference that equals null.
+        /// </summary>
+        private static bool IsNull(object component) =>
+            component is Object engineObject ? engineObject == null : component == null;
         #endregion
 
     }

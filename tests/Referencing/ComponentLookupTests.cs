@@ -1,6 +1,9 @@
+using System;
+using System.Runtime.CompilerServices;
 using Referencing;
 using UnityEngine;
 using Xunit;
+using Object = UnityEngine.Object;
 
 namespace Tests.Referencing
 {
@@ -49,6 +52,11 @@ namespace Tests.Referencing
             f.Self.AddComponent<Late>();
             Assert.Null(f.Self.GetRef<Late>());
             Assert.Null(f.Parent.GetChildRef<Late>(true));
+
+            // A cached component that was destroyed is null to the engine: the fallback goes on to the parents.
+            var parentsOwn = f.Parent.AddComponent<Probe>();
+            Object.DestroyImmediate(f.Own);
+            Assert.Same(parentsOwn, f.Self.GetRootParentRef<Probe>());
         }
 
         [Fact]
@@ -127,6 +135,25 @@ namespace Tests.Referencing
             other.AddComponent<Late>();
             ComponentLookup.ClearCache();
             Assert.NotNull(other.GetParentRef<Late>());
+
+            // An object whose bindings are cleared before it is destroyed is not kept by the cache.
+            var released = LookUpAndDestroy();
+            GC.Collect();
+            GC.WaitForPendingFinalizers();
+            GC.Collect();
+            Assert.False(released.IsAlive);
+        }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        private static WeakReference LookUpAndDestroy()
+        {
+            var bullet = new GameObject("bullet");
+            bullet.GetRef<Probe>();
+            bullet.transform.GetParentRef<Probe>();
+            bullet.ClearComponentBinding();
+            bullet.transform.ClearComponentBinding();
+            Object.DestroyImmediate(bullet);
+            return new WeakReference(bullet);
         }
     }
 }
