@@ -192,7 +192,7 @@ namespace Tests.Jobs
         public void ALowFrameRateOverTheAveragingTimeLowersTheQualityForGood()
         {
             // A seed on which the player, left alone, outlives both averaging windows.
-            var host = Play.Start(seed: 3);
+            var host = Play.Start(seed: 7);
             Assert.Contains("quality 1", host.Describe());
             host.StartRound();
             host.Option("KillAllBots");

@@ -126,9 +126,9 @@ namespace Behaviours
 					 ( _fromLeft && _courseAngle > 0 || !_fromLeft && _courseAngle < 0 ) ) )
 				{
 					collisionData.DangerCollisionCount++;
-					// The count keeps growing past the array size while storage stops; with the
-					// strict less-than only the first 99 entries are written.
-					if( collisionData.DangerCollisionCount < collisionData.DangerCollisions.Length )
+					// The count keeps growing past the array size while storage stops once every
+					// slot is written.
+					if( collisionData.DangerCollisionCount <= collisionData.DangerCollisions.Length )
 						collisionData.DangerCollisions[ collisionData.DangerCollisionCount - 1 ] = otherTransform;
 				}
 			}

@@ -96,6 +96,7 @@ namespace Core
         public void SetTweener(ABScaler tweener)
         {
             _scaleTweener = tweener;
+            _hasTweener = tweener != null;
         }
 
         public void SetCollider(Collider reelCollider)
@@ -110,8 +111,7 @@ namespace Core
 
         public void PlayScaleAnim()
         {
-            // This flag is only ever read here and is never set, so the scale calls run only if it
-            // was already set in serialized data.
+            // The flag comes with the tweener, from serialized data or SetTweener.
             if (!_hasTweener)
             {
                 return;

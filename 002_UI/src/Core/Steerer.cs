@@ -86,8 +86,9 @@ namespace Core
             var ctrlSettings = GameConfig.Instance.Controls;
             // Raw and target courses start from the current heading, so there is no initial turn.
             TargetCourse = RawCourse = _transform.localRotation.eulerAngles.y;
-            // Each run picks a random radius. MaxTurnSpeed recomputes only when the speed changes.
+            // Each run picks a random radius; forgetting the cached speed makes MaxTurnSpeed use it.
             m_MinTurnRadius = Random.Range(ctrlSettings.MinTurnRadius, ctrlSettings.MaxTurnRadius);
+            m_HarvesterSpeed = float.NaN;
         }
 
         public void SetWaypoint(Vector3 wp)

@@ -32,7 +32,7 @@ namespace Data.Players
                                 if (_rndList.Count == 0)
                                         ConstructRndList();
 
-                                int rndIndex = UnityEngine.Random.Range(0, _rndList.Count - 1);
+                                int rndIndex = UnityEngine.Random.Range(0, _rndList.Count);
 
                                 string roll = _rndList[rndIndex];
                                 

@@ -70,14 +70,14 @@ namespace UI.MainMenu
             }
 
             // Under 0.04 s per step counts in threes instead; e.g. 30 steps become 10, and the
-            // final assignment corrects any overshoot past the target.
+            // last step stops at the target.
             if (periodTime < 0.04f)
             {
                 dif = Mathf.CeilToInt(dif / 3f);
                 periodTime = collectTime / dif;
                 for (int i = _currentCount; i < toCount; i += 3)
                 {
-                    _currentCount += 3;
+                    _currentCount = Mathf.Min(_currentCount + 3, toCount);
                     curCountText.text = StringCache.CachedString(_currentCount);
 
                     timer = periodTime;
