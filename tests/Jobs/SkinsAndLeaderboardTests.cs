@@ -67,6 +67,16 @@ namespace Tests.Jobs
             Assert.Same(golden, SkinSystem.CurrentSkinGroup);
             host.StartRound();
             Assert.Equal(skin.Color, GameManager.Instance.Player.Color);
+
+            // With the debug time scale at 0, the carousel, which ignores the time scale, still moves to the next group.
+            host = Play.Start();
+            host.Option("TimeScale 0");
+            host.Option("SetTimeScale");
+            host.Do("click SkinsButton", "wait 1");
+            var nodes = (Transform)SceneBuilder.Get(Object.FindObjectsOfType<HarvesterPreview>().Single(), "NodesRoot");
+            float x = nodes.localPosition.x;
+            host.Do("click SkinRightButton", "wait 1");
+            Assert.NotEqual(x, nodes.localPosition.x);
         }
 
         [Fact]
