@@ -146,10 +146,10 @@ public class GameData {
         var unlockedLookup = data.UnlockedSkinGroupsLookup;
         unlocked.AddRange(unlockedLookup);
 
-        var levelToLookup = data.LevelToBest;
-        levelToLookup.Clear();
+        var levelsToBest = data.LevelToBest;
+        levelsToBest.Clear();
         foreach (var kvp in data.BestLookup)
-            levelToLookup.Add(new LevelToBest {Id = kvp.Key, Best = kvp.Value});
+            levelsToBest.Add(new LevelToBest {Id = kvp.Key, Best = kvp.Value});
 
 
         var json = data.GetJSON();

@@ -27,7 +27,7 @@ public class HarvestTurnAction : BehaviorDesigner.Runtime.Tasks.Action
 	private Vector3 _up;
 	private readonly List<DotToDir> _nonHitBuffer = new List<DotToDir>();
 	private readonly List<DotToDir> _wallHitBuffer = new List<DotToDir>();
-	private readonly List<DotToDir> _hitTestBuffer = new List<DotToDir>();
+	private readonly List<DotToDir> _truckHitBuffer = new List<DotToDir>();
 	private Comparison<DotToDir> _byDotSort;
 	private Vector3 _tmpPos;
 
@@ -73,7 +73,7 @@ public class HarvestTurnAction : BehaviorDesigner.Runtime.Tasks.Action
 			// aggressive way 
 			Vector3 dir = avgCollisionsDir;
 			_nonHitBuffer.Clear();
-			_hitTestBuffer.Clear();
+			_truckHitBuffer.Clear();
 			_wallHitBuffer.Clear();
 			// Ten rays 36 degrees apart cover the full circle, starting at the escape direction.
 			const float step_degree = 36f;
@@ -87,7 +87,7 @@ public class HarvestTurnAction : BehaviorDesigner.Runtime.Tasks.Action
 					var dataPack = new DotToDir {Direction = dir, Dot = Vector3.Dot(avgCollisionsDir, dir)};
 					if (hit.GetPhysRef<TruckPart>())
 					{
-						_hitTestBuffer.Add(dataPack);
+						_truckHitBuffer.Add(dataPack);
 					}
 					else
 					{
@@ -106,7 +106,7 @@ public class HarvestTurnAction : BehaviorDesigner.Runtime.Tasks.Action
 			List<DotToDir> selector;
 			if (_nonHitBuffer.Count > 0) selector = _nonHitBuffer;
 			else if (_wallHitBuffer.Count > 0) selector = _wallHitBuffer;
-			else selector = _hitTestBuffer;
+			else selector = _truckHitBuffer;
 			selector.Sort(_byDotSort);
 			
 			// Ten rays always land in some buffer, so the chosen list is never empty.

@@ -69,9 +69,9 @@ public class LevelsSettings : ScriptableObject
 
     }
 
-    public LevelData GetLevelData(string levelNumber)
+    public LevelData GetLevelData(string levelId)
     {
-        _levelLookup.TryGetValue(levelNumber, out var level);
+        _levelLookup.TryGetValue(levelId, out var level);
         return level;
     }
 
@@ -97,12 +97,12 @@ public class LevelsSettings : ScriptableObject
 
         // Weighted pick: roll in [0, ChancesSum] and walk the cumulative chances; e.g. chances 3
         // and 7 with a roll of 5 pick the second plant.
-        var ren = UnityEngine.Random.Range(0f, level.ChancesSum);
+        var roll = UnityEngine.Random.Range(0f, level.ChancesSum);
 
         for (var i = 0; i < list.Count; i++)
         {
             sum += list[i].chance;
-            if (ren <= sum)
+            if (roll <= sum)
                 return list[i].PlantData;
         }
         // Fallback when the cumulative chances never reach the roll: a uniform pick.

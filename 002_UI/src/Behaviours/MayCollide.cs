@@ -145,9 +145,9 @@ namespace Behaviours
 		/// <summary>
 		/// Sector is symmetric around forward: with 210 degrees, angles from -105 to 105 pass.
 		/// </summary>
-		private bool WithinScanSector( Transform obj, Vector3 myPosition, Vector3 forward )
+		private bool WithinScanSector( Transform other, Vector3 myPosition, Vector3 forward )
 		{
-			_signedAngle = Vector3.SignedAngle( forward, obj.position - myPosition, _up );
+			_signedAngle = Vector3.SignedAngle( forward, other.position - myPosition, _up );
 
 			return ( _signedAngle < 0 && _signedAngle >= -_halfSector ) ||
 				( _signedAngle >= 0 && _signedAngle <= _halfSector );

@@ -148,8 +148,8 @@ namespace CameraSpace
 		public void SetZoomSmoothly( float newZoomNorm )
 		{
 			newZoomNorm = Mathf.Clamp( newZoomNorm, minZoom, maxZoom );
-			var a = zoomNorm > newZoomNorm ? zoomNorm - newZoomNorm : newZoomNorm - zoomNorm;
-			if( a > 0.01f )
+			var difference = zoomNorm > newZoomNorm ? zoomNorm - newZoomNorm : newZoomNorm - zoomNorm;
+			if( difference > 0.01f )
 			{
 				_curZoomSpeed = zoomSpeed;
 				if( zoomNorm > newZoomNorm )
@@ -177,8 +177,8 @@ namespace CameraSpace
 		/// </summary>
 		public void UpdateZoom( float diffValue )
 		{
-			var a = diffValue / 100f * zoomSpeed;
-			zoomNorm = Mathf.Clamp( zoomNorm + a, 0f, 1f );
+			var zoomStep = diffValue / 100f * zoomSpeed;
+			zoomNorm = Mathf.Clamp( zoomNorm + zoomStep, 0f, 1f );
 			_distance = distanceCurve.Evaluate( zoomNorm );
 			_height = heightCurve.Evaluate( zoomNorm );
 		}

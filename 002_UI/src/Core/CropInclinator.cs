@@ -19,7 +19,7 @@ namespace Core
         private float _configAngle;
         private float _configBias;
 
-        private Vector3 v, v0, v1;
+        private Vector3 v, center, cropPos;
         private float angle;
         
         private void Start()
@@ -35,18 +35,18 @@ namespace Core
                 return;
 
             // Heights are zeroed so only horizontal distance drives the tilt.
-            v0 = _transform.position;
-            v0.y = 0f;
+            center = _transform.position;
+            center.y = 0f;
             
-            v1 = resource.Position;
-            v1.y = 0f;
+            cropPos = resource.Position;
+            cropPos.y = 0f;
 
             // Example: max angle 30, bias 0, side 10, distance 5 gives 30 * 0.5 = 15 degrees. Bias
             // shifts the falloff, and Clamp01 keeps the angle between 0 and max.
-            angle = _configAngle * Mathf.Clamp01(1f - Vector3.Distance(v1, v0) / LargerSideLength + _configBias);
+            angle = _configAngle * Mathf.Clamp01(1f - Vector3.Distance(cropPos, center) / LargerSideLength + _configBias);
             // The axis is perpendicular to up and to the horizontal line from center to crop, so
             // the crop leans along that line.
-            resource.SetRotation(Quaternion.AngleAxis(angle, Vector3.Cross(_transform.up, (v1 - v0).normalized)));
+            resource.SetRotation(Quaternion.AngleAxis(angle, Vector3.Cross(_transform.up, (cropPos - center).normalized)));
         }
 
         private void OnTriggerExit(Collider other)

@@ -91,14 +91,14 @@ namespace Core
             }
 
             // fill leftover map dots with random plants
-            foreach (var spawnDot in Buffer)
+            foreach (var group in Buffer)
             {
                 // The groups left over get random plants. The set ignores duplicates, so each
                 // plant type is reported once.
                 var plantData = levelsSettings.GetLevelRandomPlant(currentId);
                 _spawnedPlants.Add(plantData);
                 var plantPrefab = plantData.PlantTilePrefab;
-                FillGroupWithPlantTile(plantPrefab, spawnDot.spawnDots);
+                FillGroupWithPlantTile(plantPrefab, group.spawnDots);
             }
 
             // Fired after every tile has been placed, so listeners see the final set.

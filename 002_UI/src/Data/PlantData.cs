@@ -63,7 +63,7 @@ namespace Data
                         if (_plantPrefabs.Count > 1)
                         {
                                 // Integer Random.Range excludes the max, so the roll is 0 to 99.
-                                int count = UnityEngine.Random.Range(0, 100);
+                                int roll = UnityEngine.Random.Range(0, 100);
                                 int chance = 0;
                                 
                                 for (int i = 0; i < _plantPrefabs.Count; i++)
@@ -72,7 +72,7 @@ namespace Data
                                         // a roll of 69 picks the first prefab, 70 the second.
                                         chance += _plantPrefabs[i].chance;
 
-                                        if (count < chance)
+                                        if (roll < chance)
                                                 return _plantPrefabs[i].plantPrefab;
                                 }
                         }

@@ -257,11 +257,11 @@ namespace GM
 
         #region STATE_CALLBACKS
 
-        private void Fsm_Changed(GameState obj)
+        private void Fsm_Changed(GameState newState)
         {
             var arg = new StateChange
             {
-                newGameState = obj, 
+                newGameState = newState, 
                 lastGameState = _fsm.LastState
             };
 

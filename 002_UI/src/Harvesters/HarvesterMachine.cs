@@ -918,11 +918,11 @@ namespace Harvesters
 
         private void InsertReviveChainPoints()
         {
-            Vector3 pos1 = _skinObject.TrailAnchor.position;
-            _truckChain.AddNextPoint(pos1);
+            Vector3 anchorPos = _skinObject.TrailAnchor.position;
+            _truckChain.AddNextPoint(anchorPos);
             // Two points 0.1 apart give the chain an initial direction matching the revive
             // heading.
-            _truckChain.AddNextPoint(pos1 - _lastReviveDirection * 0.1f);
+            _truckChain.AddNextPoint(anchorPos - _lastReviveDirection * 0.1f);
         }
 
         protected void DropTrail()
@@ -1120,13 +1120,13 @@ namespace Harvesters
             if (testResult.HasValue)
             {
                 Vector3 right = _transform.right;
-                float normalDot = Vector3.SignedAngle(_transform.forward, testResult.Value.normal, _transform.up);
+                float normalAngle = Vector3.SignedAngle(_transform.forward, testResult.Value.normal, _transform.up);
 
                 var leftResult = CastLine(Position, -right, MaxScanDistance);
                 var rightResult = CastLine(Position, right, MaxScanDistance);
 
                 //Look for free space
-                direction += (rightResult.HasValue || (normalDot < 0 && !leftResult.HasValue) ? -90 : 90); //adjust the direction if the normal doesn't look for free space
+                direction += (rightResult.HasValue || (normalAngle < 0 && !leftResult.HasValue) ? -90 : 90); //adjust the direction if the normal doesn't look for free space
 
                 while (direction < 0.0f)
                     direction += 360.0f;
@@ -1135,15 +1135,15 @@ namespace Harvesters
                 int rounded = Mathf.RoundToInt(direction % 360);
                 // Off-grid angles are rounded up to the next multiple of 90 when the normal is on
                 // the left, and down otherwise. For example, 100 becomes 180 or 90.
-                int n = rounded % 90 == 0 ? rounded : (normalDot < 0
+                int snapped = rounded % 90 == 0 ? rounded : (normalAngle < 0
                     ? 90 - (rounded % 90) + rounded
                     : rounded - (rounded % 90));
                 // A snapped course within the minimum detect angle of the old heading would barely
                 // turn, so it is pushed a further 90° away.
-                if (Mathf.Abs(n - prevDirection) < m_ScanData.MinScanAngle)
-                    n += -90 * Mathf.RoundToInt(Mathf.Sign(n - prevDirection));
+                if (Mathf.Abs(snapped - prevDirection) < m_ScanData.MinScanAngle)
+                    snapped += -90 * Mathf.RoundToInt(Mathf.Sign(snapped - prevDirection));
 
-                direction = n;
+                direction = snapped;
             }
 
             return testResult.HasValue;

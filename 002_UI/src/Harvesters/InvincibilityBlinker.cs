@@ -43,8 +43,8 @@ namespace Harvesters
 		{
 			// Fraction of the current half-cycle; it passes 1 between frames, and Lerp clamps it.
 			var elapsed = (Time.time - _invCycleStartTime) / _invCycleDuration;
-			var val = _direction ? Mathf.Lerp(_invMinAlpha, _invMaxAlpha, elapsed) : Mathf.Lerp(_invMaxAlpha, _invMinAlpha, elapsed);
-			_harvester.SetAlpha(val);
+			var alpha = _direction ? Mathf.Lerp(_invMinAlpha, _invMaxAlpha, elapsed) : Mathf.Lerp(_invMaxAlpha, _invMinAlpha, elapsed);
+			_harvester.SetAlpha(alpha);
 
 			if (elapsed < 1.0f) return;
 			

@@ -239,7 +239,7 @@ namespace Spawners
             if (!_playerSubs.Contains(machine))
             {
                 machine.OnPostExploded
-                    .Subscribe(OnPostHarvesterPostExploded)
+                    .Subscribe(OnHarvesterPostExploded)
                     .AddTo(this);
                 _playerSubs.Add(machine);
             }
@@ -259,7 +259,7 @@ namespace Spawners
         /// <summary>
         /// Only bots respawn automatically; the player goes through the revive flow.
         /// </summary>
-        private void OnPostHarvesterPostExploded(HarvesterMachine harvester)
+        private void OnHarvesterPostExploded(HarvesterMachine harvester)
         {
             if (harvester.IsPlayer)
             {

@@ -31,13 +31,13 @@ namespace SRDebugger.Internal
             // ReadPixels must wait until the frame has finished rendering, or it captures an
             // incomplete image.
             yield return new WaitForEndOfFrame();
-            var txt = new Texture2D(Screen.width, Screen.height, TextureFormat.RGB24, false);
-            txt.ReadPixels(new Rect(0, 0, Screen.width, Screen.height), 0, 0);
-            txt.Apply();
+            var tex = new Texture2D(Screen.width, Screen.height, TextureFormat.RGB24, false);
+            tex.ReadPixels(new Rect(0, 0, Screen.width, Screen.height), 0, 0);
+            tex.Apply();
 
-            ScreenshotData = txt.EncodeToPNG();
+            ScreenshotData = tex.EncodeToPNG();
             // Only the PNG bytes are kept, so the texture is freed here.
-            UnityEngine.Object.Destroy(txt);
+            UnityEngine.Object.Destroy(tex);
         }
     }
 }

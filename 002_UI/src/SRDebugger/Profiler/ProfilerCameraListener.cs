@@ -59,7 +59,7 @@ namespace SRDebugger.Profiler
                 return;
             }
             
-            double rndTime = _stopwatch.Elapsed.TotalSeconds;
+            double renderTime = _stopwatch.Elapsed.TotalSeconds;
             Stopwatch.Stop();
             // Reset after reading so the next frame is timed from zero.
             Stopwatch.Reset();
@@ -72,7 +72,7 @@ namespace SRDebugger.Profiler
                 return;
             }
 
-            RenderDurationCallback(this, rndTime);
+            RenderDurationCallback(this, renderTime);
         }
     }
 }

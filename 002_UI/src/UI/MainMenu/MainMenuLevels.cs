@@ -113,10 +113,10 @@ namespace UI.MainMenu
 
 			// Lowest allowed root y: with 5 levels and 1326 spacing, -4 * 1326 - 200 = -5504, the
 			// last level plus the border.
-			float targetFirstLevelPos = dragLevelDeltaPos * (TotalLevelCount - 1) * -1 - maxDeltaBorder;
-			if (currentPos.y < targetFirstLevelPos)
+			float targetLastLevelPos = dragLevelDeltaPos * (TotalLevelCount - 1) * -1 - maxDeltaBorder;
+			if (currentPos.y < targetLastLevelPos)
 			{
-				currentPos.y = targetFirstLevelPos;
+				currentPos.y = targetLastLevelPos;
 			}
 
 			worldRoot.localPosition = currentPos;

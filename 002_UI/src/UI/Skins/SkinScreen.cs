@@ -276,8 +276,8 @@ namespace UI.Skins
         /// </summary>
         protected void SetupOpenButton(int levelIndex)
         {
-            var currentLevelIndex = GM.LevelSettingsUpdater.CurrentSettings.GetLevelNumber(GameData.LastOpenLevel);
-            var showBtn = levelIndex + 1 <= currentLevelIndex;
+            var lastOpenLevel = GM.LevelSettingsUpdater.CurrentSettings.GetLevelNumber(GameData.LastOpenLevel);
+            var showBtn = levelIndex + 1 <= lastOpenLevel;
             _openScreenBtnGO.SetActive(showBtn);
         }
         

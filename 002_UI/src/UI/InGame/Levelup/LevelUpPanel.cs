@@ -21,15 +21,15 @@ namespace UI.InGame.LevelUp
         /// <summary>
         /// Level-up effects are only spawned for players currently visible.
         /// </summary>
-        private void SpawnItem(HarvesterMachine x)
+        private void SpawnItem(HarvesterMachine player)
         {
-            if (!x.IsVisible())
+            if (!player.IsVisible())
             {
                 return;
             }
             // The effect is placed _forwardDistanceOffset units ahead of the player along its
             // facing.
-            Vector3 pos = x.Position + (x.Forward * _forwardDistanceOffset);
+            Vector3 pos = player.Position + (player.Forward * _forwardDistanceOffset);
             LevelUpItem item  = _levelUpItem.Pool<LevelUpItem>();
             item.Detach();
             item.Init(pos);
