@@ -128,8 +128,7 @@ public class CanSeeSheaf : AIConditional
 		float dist = Vector3.Distance(hvPos, trmPos);
 		float angleLeft = Vector3.SignedAngle(leftBorder, m_DirectionToTarget, up);
 		float angleRight = Vector3.SignedAngle(rightBorder, m_DirectionToTarget, up);
-		bool result = dist <= radius && angleLeft >= 0 && angleRight <= 0;
-		return result;
+		return dist <= radius && angleLeft >= 0 && angleRight <= 0;
 	}
 	
 	private void UpdateHighPriorityBorders(float fov, Vector3 fwd)

@@ -164,8 +164,7 @@ namespace Audio
         private void ReRollPitchRnd()
         {
             _rndBuffer.Clear();
-            var src = _sfxSettings.PitchAdjustments;
-            _rndBuffer.AddRange(src);
+            _rndBuffer.AddRange(_sfxSettings.PitchAdjustments);
         }
 
         public static float GetPitchAdjustmentFor(Data.PlantData plant)

@@ -194,8 +194,7 @@ namespace Core
 
         public void SetParticleGradient(Data.ColorPresets.ParticleGradientPreset preset)
         {
-            var gradient = preset.Gradient;
-            SetParticleGradient(gradient);
+            SetParticleGradient(preset.Gradient);
         }
 
         public void SetParticleGradient(ParticleSystem.MinMaxGradient gradient)

@@ -54,8 +54,7 @@ namespace GM
 			// match are dropped.
 			for (var i = 0; i < old.Count; i++)
 			{
-				var hasKey = lookup.TryGetValue(i+1, out var key);
-				if (hasKey)
+				if (lookup.TryGetValue(i+1, out var key))
 				{
 					var value = old[i];
 					targetLookup[key] = value;

@@ -1044,8 +1044,7 @@ namespace Harvesters
             {
                 if (IsPlayer && _gatheringAO.IsAvailable)
                 {
-                    AudioEvent gatheringSound = crop.GatherSound;
-                    _gatheringAO.SetupAndPlay(gatheringSound);
+                    _gatheringAO.SetupAndPlay(crop.GatherSound);
                     _gatheringAO.AddPitchModifier(SoundSystem.GetPitchAdjustmentFor(crop));
                 }
             }

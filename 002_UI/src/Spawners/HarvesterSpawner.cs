@@ -304,8 +304,7 @@ namespace Spawners
             _buffer.Clear();
             foreach (Transform pointTransform in points)
             {
-                bool isOccupied = CheckSpotOccupied(pointTransform);
-                if (!isOccupied)
+                if (!CheckSpotOccupied(pointTransform))
                 {
                     _buffer.Add(pointTransform);
                 }

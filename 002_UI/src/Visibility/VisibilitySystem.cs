@@ -136,8 +136,7 @@ namespace Visibility
                 return;
             }
 
-            var index = item.VisibilityIndex;
-            AvailableIndicies.Add(index);
+            AvailableIndicies.Add(item.VisibilityIndex);
             AddedItems.Remove(item);
         }
 

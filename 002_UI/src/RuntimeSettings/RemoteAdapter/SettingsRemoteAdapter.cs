@@ -117,9 +117,7 @@ namespace RuntimeSettings.RemoteAdapter
                 return false;
             }
         
-            bool output = data.BoolValue;
-        
-            return output;
+            return data.BoolValue;
         }
 
         public int GetInt(string parameterName)

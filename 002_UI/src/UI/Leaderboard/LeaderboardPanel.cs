@@ -285,11 +285,10 @@ namespace UI.Leaderboard
 
         private LeaderboardDisplayData GenerateRandomLeaderboardData(int position)
         {
-            string name = _playerNames.Roll;
             return new LeaderboardDisplayData()
             {
                 Position = position,
-                Name = name,
+                Name = _playerNames.Roll,
                 CanvasAlpha = 1,
             };
         }

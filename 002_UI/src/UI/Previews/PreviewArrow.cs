@@ -25,9 +25,7 @@ namespace UI.Previews
             var localPoint = _arrowArea.InverseTransformPoint(mousePos);
 
             var rect = _arrowArea.rect;
-            var contains = rect.Contains(localPoint);
-
-            return contains;
+            return rect.Contains(localPoint);
         }
 
         public void Toggle(bool state)
