@@ -80,7 +80,7 @@ public class HarvestTurnAction : BehaviorDesigner.Runtime.Tasks.Action
 			const int iter = 10;
 			for (int i = 0; i < iter; i++)
 			{
-				if (Physics.Raycast(origin, dir, out RaycastHit hit, ReflectDistanceCheck.Value, (int) ReflectMask))
+				if (Physics.Raycast(origin, dir, out RaycastHit hit, ReflectDistanceCheck.Value, ReflectMask))
 				{
 					// Dot ranks a ray by how closely it follows the escape direction: 1 when
 					// aligned, -1 when opposite.

@@ -109,7 +109,7 @@ namespace Core
                         // (forward); (1,0) gives 180 - 90 = 90. Rounding to 4 decimals smooths
                         // float noise.
                         int angle = (dir.x >= 0 && dir.y >= 0) ? -90 : 270;
-                        return Convert.ToSingle(Math.Round(Mathf.Atan2(dir.y, -dir.x) * 57.29578f + angle, 4)) % 360;
+                        return Convert.ToSingle(Math.Round(Mathf.Atan2(dir.y, -dir.x) * Mathf.Rad2Deg + angle, 4)) % 360;
                 }
 
                 /// <summary>

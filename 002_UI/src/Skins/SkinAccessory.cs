@@ -78,7 +78,7 @@ namespace Skins
         public void Decommission()
         {
 	        _gameObject.SetActive(false);
-	        ((IGenericPoolElement)this).ReturnToPool();
+	        this.ReturnToPool();
         }
 
         GameObject IGenericPoolElement.gameObject => gameObject;
@@ -91,7 +91,7 @@ namespace Skins
         /// </summary>
         public void OnDestroy()
         {
-	        ((IGenericPoolElement)this).RemoveFromPool();
+	        this.RemoveFromPool();
         }
     }
 }

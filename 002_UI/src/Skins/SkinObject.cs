@@ -280,7 +280,7 @@ namespace Skins
             DecommissionAccessory();
             
             _gameObject.SetActive(false);
-            ((IGenericPoolElement)this).ReturnToPool();
+            this.ReturnToPool();
         }
 
         GameObject IGenericPoolElement.gameObject => gameObject;
@@ -289,7 +289,7 @@ namespace Skins
 
         public void OnDestroy()
         {
-            ((IGenericPoolElement)this).RemoveFromPool();
+            this.RemoveFromPool();
         }
     }
 }
